@@ -1,0 +1,61 @@
+using melleVan.Marshalling;
+using System;
+using System.Windows.Controls;
+using System.Runtime.InteropServices;
+using melleVan.VPN;
+
+namespace melleVan.Charting
+{
+    /// <summary>
+    /// Interaction logic for SDWanTimelineChart.xaml
+    /// </summary>
+    internal partial class SDWanTimelineChart : UserControl
+    {
+        public SDWanTimelineChart()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
+    /// This wrapper receives timeline blocks of timestamps and states from native code.
+    /// </summary>
+    internal class SDWanTimelineChartWrapper : WpfWrapper<SDWanTimelineChart, SDWanTimelineChartWrapper.CallbackLayout>
+    {
+        /// <summary>
+        /// Structure managed by the holder of the wrapper object i.e. non-Managed code
+        /// <remark>Notice: this structure has to stay binary compatible to the UI dll function table</remark>
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct CallbackLayout
+        {
+            public AddDataNative? AddData;
+        }
+
+        protected override SDWanTimelineChart CreateControl()
+        {
+            return new SDWanTimelineChart();
+        }
+
+        protected override void SetCallbacks(ref CallbackLayout callbacks)
+        {
+            callbacks.AddData = AddData;
+        }
+
+        // Function to be called by non-managed programm part.
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void AddDataNative(IntPtr data, int size, long end);
+
+        /// <summary>
+        /// Version for blocks of non-uniformed data points with individual timestamps...
+        /// </summary>
+        private void AddData(IntPtr data, int size, long end)
+        {
+            // Each record holds a 64-bit timestamp and a 32-bit state, 12 bytes.
+            DataSetReader dr = new(data, sizeof(Int32) + sizeof(Int64), size);
+
+            long[] dsTimestamps = dr.ReadLong();
+            int[] states = dr.ReadInt();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace melleVan.Controls
+{
+	public enum DisplayMode
+	{
+		Simple,
+		Detail
+	}
+}
