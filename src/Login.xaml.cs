@@ -17,7 +17,7 @@ namespace melleVan
 	/// <summary>
 	/// Interaktionslogik für Login.xaml
 	/// </summary>
-	public partial class Login : Window
+	public partial class LoginWindow : Window
 	{
 		private SessionMode m_mode;
 
@@ -48,7 +48,7 @@ namespace melleVan
 			get { return m_AddressCombo.Text; }
 		}
 
-		public Login( SessionMode mode )
+		public LoginWindow( SessionMode mode )
 		{
 			this.Offset = new Point(0,0);
 			this.Cursor = Cursors.AppStarting;
@@ -64,7 +64,7 @@ namespace melleVan
 			// Reset 'login triggered at' timestamp
 			this.LoginTriggeredAt = 0;
 		}
-		public Login()
+		public LoginWindow()
 		{
 			this.Offset = new Point(0, 0);
 			this.Cursor = Cursors.AppStarting;
@@ -85,7 +85,7 @@ namespace melleVan
 			this.LoginTriggeredAt = 0;
 		}
 
-		public Login( SessionMode mode, string target )
+		public LoginWindow( SessionMode mode, string target )
 		{
 			this.Offset = new Point(0, 0);
 			this.Cursor = Cursors.AppStarting;
@@ -109,7 +109,7 @@ namespace melleVan
 		/// to-be destroyed session.
 		/// </summary>
 		/// <param name="topSession">The to-be destroyed top session</param>
-		public Login( ISessionCommunication topSession )
+		public LoginWindow( ISessionCommunication topSession )
 		{
 			this.Offset = new Point( 0, 0 );
 			this.Cursor = Cursors.AppStarting;
@@ -464,7 +464,7 @@ namespace melleVan
 								{
 									this.Close();
 									int loginDialog = App.Instance.createLoginDialog();
-									Login login = App.Instance.GetLoginWindow(loginDialog);
+									LoginWindow login = App.Instance.GetLoginWindow(loginDialog);
 									if (login != null)
 									{
 										// Trigger connect to LiBX
@@ -559,7 +559,7 @@ namespace melleVan
 			ISessionCommunication comObj = null;
 			ConnectParams param = (ConnectParams) e.Argument;
 			SessionMode mode = param.Mode;
-			Login wnd = param.OwnerInstance;
+			LoginWindow wnd = param.OwnerInstance;
 
 			// Resolve host name if necessary
 			string resolvedAddr = "";

@@ -9,12 +9,8 @@ namespace melleVan.Charting
     /// <summary>
     /// Interaction logic for SDWanTimelineChart.xaml
     /// </summary>
-    internal partial class SDWanTimelineChart : UserControl
+    public partial class SDWanTimelineChart : UserControl
     {
-        public SDWanTimelineChart()
-        {
-            InitializeComponent();
-        }
     }
 
     /// <summary>

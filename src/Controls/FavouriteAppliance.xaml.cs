@@ -16,7 +16,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using melleVan.Core;
-using melleVan.Utils;
 using System.Windows.Media.Animation;
 
 

@@ -9,9 +9,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using melleVan.Controls;
-using melleVan.Styles;
 using System.Runtime.InteropServices;
-using melleVan.Toolkit;
 using System.Windows.Forms;
 using melleVan.Marshalling;
 
@@ -31,7 +29,6 @@ namespace melleVan.Controls
 
 namespace melleVan.Core
 {
-    public delegate void AppMenuHandler();
 
     /// <summary>
     /// With no CharSet the structure uses ANSI, so each ByValTStr is a buffer of SizeConst bytes
@@ -147,7 +144,6 @@ namespace melleVan.Core
 
     public delegate void SheetButtonPressed(object sender, EventArgs e);
 
-    public delegate void OnConnectionChange(Boolean connected);
 
     public enum ServiceType { Control = 3, MgmtAccess = 7 };
 

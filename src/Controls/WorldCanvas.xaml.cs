@@ -1484,22 +1484,4 @@ namespace melleVan.Controls
 			removeElement(id);
 		}
 	}
-
-    public interface IMap
-    {
-        double Zoom { get; }
-        void translateTo(double x, double y);
-        Point TranslationPoint { get; }
-        IMapHost MapHost { get; }
-        bool Editing { set; }
-        Canvas Canvas { get; }
-        SvgMaps Map { get; }
-        TransformGroup Transform { get; }
-
-        List<FavouriteAppliance> CollideAbs(FavouriteAppliance app);
-        List<FavouriteAppliance> Collide(FavouriteAppliance app);
-		void NotifyUpdate();
-
-        bool CheckBounds(FavouriteAppliance app, Rect r);
-    }
 }

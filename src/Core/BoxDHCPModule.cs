@@ -92,7 +92,7 @@ namespace melleVan.Core
         protected override void createDllCallbackWrapper()
         {
             base.createDllCallbackWrapper();
-            m_ctrlDLLWrapper.OnRibbonButtonEvent += new PhionaDllCallbackWrapper.OnRibbonButtonEventHandler(m_ctrlDLLWrapper_OnRibbonButtonEvent);
+            m_ctrlDLLWrapper.OnRibbonButtonEvent += new CaldanorDllCallbackWrapper.OnRibbonButtonEventHandler(m_ctrlDLLWrapper_OnRibbonButtonEvent);
         }
         /// <summary>
         /// Native side updates a button's caption, image and flags by ID; unknown IDs are ignored.

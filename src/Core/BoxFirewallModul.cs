@@ -67,8 +67,8 @@ namespace melleVan.Core
         protected override void createDllCallbackWrapper()
         {
             base.createDllCallbackWrapper();
-            m_ctrlDLLWrapper.OnRibbonMessageEvent += new PhionaDllCallbackWrapper.OnRibbonMessageEventHandler(m_ctrlDLLWrapper_OnRibbonMessageEvent);
-            m_ctrlDLLWrapper.OnRibbonButtonEvent += new PhionaDllCallbackWrapper.OnRibbonButtonEventHandler(m_ctrlDLLWrapper_OnRibbonButtonEvent);
+            m_ctrlDLLWrapper.OnRibbonMessageEvent += new CaldanorDllCallbackWrapper.OnRibbonMessageEventHandler(m_ctrlDLLWrapper_OnRibbonMessageEvent);
+            m_ctrlDLLWrapper.OnRibbonButtonEvent += new CaldanorDllCallbackWrapper.OnRibbonButtonEventHandler(m_ctrlDLLWrapper_OnRibbonButtonEvent);
         }
         public bool IsFWAudit { get { return m_activePageIndex == m_idxFWAudit; } }
 

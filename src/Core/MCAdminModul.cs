@@ -420,7 +420,7 @@ namespace melleVan.Core
         protected override void createDllCallbackWrapper()
         {
             base.createDllCallbackWrapper();
-            m_ctrlDLLWrapper.OnRibbonButtonEvent += new melleVan.Core.PhionaDllCallbackWrapper.OnRibbonButtonEventHandler(this.m_OnRibbonButtonCallbackEvent);
+            m_ctrlDLLWrapper.OnRibbonButtonEvent += new melleVan.Core.CaldanorDllCallbackWrapper.OnRibbonButtonEventHandler(this.m_OnRibbonButtonCallbackEvent);
         }
 
         /// <summary>

@@ -61,16 +61,16 @@ namespace melleVan.Core
     override protected void createDllCallbackWrapper()
     {
       base.createDllCallbackWrapper();
-      m_ctrlDLLWrapper.OnPageAddedEvent += new PhionaDllCallbackWrapper.OnPageAddedEventHandler(m_ctrlDLLWrapper_OnPageAddedEvent);
-      m_ctrlDLLWrapper.OnLastPageAddedEvent += new PhionaDllCallbackWrapper.OnLastPageAddedEventHandler(m_ctrlDLLWrapper_OnLastPageAddedEvent);
-      m_ctrlDLLWrapper.OnPageActivatedEvent += new PhionaDllCallbackWrapper.OnPageActivatedEventHandler(m_ctrlDLLWrapper_OnPageActivatedEvent);
-      m_ctrlDLLWrapper.OnSetItemImageEvent += new PhionaDllCallbackWrapper.OnSetItemImageEventHandler(m_ctrlDLLWrapper_OnSetItemImageEvent);
-      m_ctrlDLLWrapper.OnSetItemTextEvent += new PhionaDllCallbackWrapper.OnSetItemTextEventHandler(m_ctrlDLLWrapper_OnSetItemTextEvent);
-      m_ctrlDLLWrapper.OnPageEnableEvent += new PhionaDllCallbackWrapper.OnPageEnabledHandler(m_ctrlDLLWrapper_OnPageEnableEvent);
-      m_ctrlDLLWrapper.OnPageRemoveEvent += new PhionaDllCallbackWrapper.OnPageRemoveHandler(m_ctrlDLLWrapper_OnPageRemoveEvent);
-      m_ctrlDLLWrapper.OnEnableRibbonRefreshEvent += new PhionaDllCallbackWrapper.OnEnableRibbonRefreshHandler(m_ctrlDLLWrapper_OnEnableRibbonRefresh);
-      m_ctrlDLLWrapper.OnSetItemToolTipEvent += new PhionaDllCallbackWrapper.OnSetItemToolTipHanlder(m_ctrlDLlWrapper_OnSetItemToolTipEvent);
-      m_ctrlDLLWrapper.OnSetItemToolTipTitleEvent += new PhionaDllCallbackWrapper.OnSetItemToolTipTitleHandler(m_ctrlDLlWrapper_OnSetItemToolTipTitleEvent);
+      m_ctrlDLLWrapper.OnPageAddedEvent += new CaldanorDllCallbackWrapper.OnPageAddedEventHandler(m_ctrlDLLWrapper_OnPageAddedEvent);
+      m_ctrlDLLWrapper.OnLastPageAddedEvent += new CaldanorDllCallbackWrapper.OnLastPageAddedEventHandler(m_ctrlDLLWrapper_OnLastPageAddedEvent);
+      m_ctrlDLLWrapper.OnPageActivatedEvent += new CaldanorDllCallbackWrapper.OnPageActivatedEventHandler(m_ctrlDLLWrapper_OnPageActivatedEvent);
+      m_ctrlDLLWrapper.OnSetItemImageEvent += new CaldanorDllCallbackWrapper.OnSetItemImageEventHandler(m_ctrlDLLWrapper_OnSetItemImageEvent);
+      m_ctrlDLLWrapper.OnSetItemTextEvent += new CaldanorDllCallbackWrapper.OnSetItemTextEventHandler(m_ctrlDLLWrapper_OnSetItemTextEvent);
+      m_ctrlDLLWrapper.OnPageEnableEvent += new CaldanorDllCallbackWrapper.OnPageEnabledHandler(m_ctrlDLLWrapper_OnPageEnableEvent);
+      m_ctrlDLLWrapper.OnPageRemoveEvent += new CaldanorDllCallbackWrapper.OnPageRemoveHandler(m_ctrlDLLWrapper_OnPageRemoveEvent);
+      m_ctrlDLLWrapper.OnEnableRibbonRefreshEvent += new CaldanorDllCallbackWrapper.OnEnableRibbonRefreshHandler(m_ctrlDLLWrapper_OnEnableRibbonRefresh);
+      m_ctrlDLLWrapper.OnSetItemToolTipEvent += new CaldanorDllCallbackWrapper.OnSetItemToolTipHanlder(m_ctrlDLlWrapper_OnSetItemToolTipEvent);
+      m_ctrlDLLWrapper.OnSetItemToolTipTitleEvent += new CaldanorDllCallbackWrapper.OnSetItemToolTipTitleHandler(m_ctrlDLlWrapper_OnSetItemToolTipTitleEvent);
       
     }
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq;
 
-using Barracuda.Config;
 
 using System.Windows.Controls;
 

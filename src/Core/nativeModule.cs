@@ -212,7 +212,7 @@ namespace melleVan.Core
                 m_panelRefresh.createControls();
                 // Each built panel subscribes to native ribbon events; building twice would
                 // subscribe twice.
-                m_ctrlDLLWrapper.OnRibbonButtonEvent+=new PhionaDllCallbackWrapper.OnRibbonButtonEventHandler(m_panelRefresh.m_OnRibbonButtonEvent);
+                m_ctrlDLLWrapper.OnRibbonButtonEvent+=new CaldanorDllCallbackWrapper.OnRibbonButtonEventHandler(m_panelRefresh.m_OnRibbonButtonEvent);
             }
             if (m_panelFilterFlags!=0)
             {
@@ -220,7 +220,7 @@ namespace melleVan.Core
                 m_panelFilter.Text = m_panelFilterLabel;
                 createCustomFilterControls();
                 m_panelFilter.createControls();
-                m_ctrlDLLWrapper.OnRibbonButtonEvent+=new PhionaDllCallbackWrapper.OnRibbonButtonEventHandler(m_panelFilter.m_OnRibbonButtonEvent);
+                m_ctrlDLLWrapper.OnRibbonButtonEvent+=new CaldanorDllCallbackWrapper.OnRibbonButtonEventHandler(m_panelFilter.m_OnRibbonButtonEvent);
             }
 
         }

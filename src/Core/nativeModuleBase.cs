@@ -21,7 +21,7 @@ namespace melleVan.Core
         protected nativeCreationState m_creationState;
 
 
-        protected PhionaDllCallbackWrapper m_ctrlDLLWrapper;
+        protected CaldanorDllCallbackWrapper m_ctrlDLLWrapper;
 
         protected delegate void RibbonButtonCallbackDelegate(RibbonItem item, System.Windows.Forms.ImageList.ImageCollection images, string strParam, int intParam, uint flags);
 
@@ -65,7 +65,7 @@ namespace melleVan.Core
             get { return m_creationState == nativeCreationState.Created; }
         }
 
-        public PhionaDllCallbackWrapper PhionaDLLWrapper
+        public CaldanorDllCallbackWrapper PhionaDLLWrapper
         {
             get { return m_ctrlDLLWrapper; }
         }
@@ -83,10 +83,10 @@ namespace melleVan.Core
         {
             // The wrapper's native-facing events are wired here; the constructor of nativeModule
             // calls this before any window exists.
-            m_ctrlDLLWrapper = new PhionaDllCallbackWrapper("blub");
-            m_ctrlDLLWrapper.OnConnectStateChangedEvent += new PhionaDllCallbackWrapper.OnConnectStateChangedEventHandler(m_ctrlDLLWrapper_OnConnectStateChangedEvent);
-            m_ctrlDLLWrapper.OnMessageBoxEvent += new PhionaDllCallbackWrapper.OnMessageBoxHandler(m_ctrlDLLWrapper_MessageBox);
-            m_ctrlDLLWrapper.OnModuleActiveQueryEvent += new PhionaDllCallbackWrapper.OnModuleActiveQueryHandler(m_ctrlDLLWrapper_OnModuleActiveQueryEvent);
+            m_ctrlDLLWrapper = new CaldanorDllCallbackWrapper("blub");
+            m_ctrlDLLWrapper.OnConnectStateChangedEvent += new CaldanorDllCallbackWrapper.OnConnectStateChangedEventHandler(m_ctrlDLLWrapper_OnConnectStateChangedEvent);
+            m_ctrlDLLWrapper.OnMessageBoxEvent += new CaldanorDllCallbackWrapper.OnMessageBoxHandler(m_ctrlDLLWrapper_MessageBox);
+            m_ctrlDLLWrapper.OnModuleActiveQueryEvent += new CaldanorDllCallbackWrapper.OnModuleActiveQueryHandler(m_ctrlDLLWrapper_OnModuleActiveQueryEvent);
         }
 
         public override void Disposing(bool disposing)

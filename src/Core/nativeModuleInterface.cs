@@ -29,7 +29,7 @@ namespace melleVan.Core
 		/// the module to create.
 		/// </summary>
 		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
-		public static extern int createModuleWithCallbackStruct(PhionaDllCallbackWrapper.DLL_CALLBACKS callbackStruct, UInt16 box0_MC1, UInt32 moduleID, 
+		public static extern int createModuleWithCallbackStruct(CaldanorDllCallbackWrapper.DLL_CALLBACKS callbackStruct, UInt16 box0_MC1, UInt32 moduleID, 
 			int sessionID);
 
 		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]

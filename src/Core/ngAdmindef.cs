@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using melleVan.Controls;
 using melleVan.Core;
 using melleVan.Core.ConfigWS;
-using melleVan.Win7;
 
 namespace melleVan.Core
 {

@@ -250,7 +250,7 @@ namespace melleVan.Core
         /// The native module instance shown by this host.
         /// </summary>
         private nativeModule m_module;
-        private PhionaDllCallbackWrapper m_ctrlSheetWrapper;
+        private CaldanorDllCallbackWrapper m_ctrlSheetWrapper;
 
         #region properties
         public nativeModule Module
@@ -364,7 +364,7 @@ namespace melleVan.Core
         }
 
         [Obsolete("replaced by one Constructor", true)]
-        public phionaWrappedWnd(int sessionID, BoxModules moduleType, PhionaDllCallbackWrapper sheetWrapper)
+        public phionaWrappedWnd(int sessionID, BoxModules moduleType, CaldanorDllCallbackWrapper sheetWrapper)
         {
             m_eNativeModuleType = ModuleType.ModuleTypeBox;
             m_eBoxModuleType = moduleType;
@@ -382,7 +382,7 @@ namespace melleVan.Core
         }
 
         [Obsolete("replaced by one Constructor", true)]
-        public phionaWrappedWnd(int sessionID, MCModules moduleType, PhionaDllCallbackWrapper sheetWrapper)
+        public phionaWrappedWnd(int sessionID, MCModules moduleType, CaldanorDllCallbackWrapper sheetWrapper)
         {
             m_eNativeModuleType = ModuleType.ModuleTypeMC;
             m_eMCModuleType = moduleType;

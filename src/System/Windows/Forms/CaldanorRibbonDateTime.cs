@@ -10,6 +10,7 @@ using System.Drawing;
 
 namespace System.Windows.Forms
 {
+    using Size = System.Drawing.Size;
 	public class CaldanorRibbonDateTime : CaldanorRibbonItem
 	{
 		private DateTimePicker _actualTimeBox = null;

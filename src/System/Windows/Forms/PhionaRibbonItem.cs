@@ -17,6 +17,7 @@ using phiona.Structures;
 
 namespace System.Windows.Forms
 {
+    using Size = System.Drawing.Size;
     public abstract class PhionaRibbonItem : RibbonItem
     {
         /// <summary>

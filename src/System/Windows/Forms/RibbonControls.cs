@@ -13,6 +13,7 @@ using System.Collections.Generic;
 
 namespace System.Windows.Forms
 {
+    using Size = System.Drawing.Size;
     public interface IRibbonElement
     {
 

@@ -11,6 +11,7 @@ using System.Security.Permissions;
 
 namespace System.Windows.Forms
 {
+    using Point = System.Drawing.Point;
     [ToolboxItem(false)]
     public class RibbonPopup : Control
     {

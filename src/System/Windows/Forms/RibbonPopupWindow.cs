@@ -13,6 +13,7 @@ using System.Collections.Generic;
 
 namespace System.Windows.Forms
 {
+    using Point = System.Drawing.Point;
     public class RibbonPopupWindow : System.Windows.Forms.Form
     {
         private Ribbon m_owner;
