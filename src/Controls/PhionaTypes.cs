@@ -185,6 +185,7 @@ namespace melleVan.Core
         Firewall7=0x0008,
         Policy=0x0010,
         VPN=0x0020,
+        MailGW=0x0040,
 
         DHCP=0x0080,
         Logs=0x0200,
@@ -213,6 +214,7 @@ namespace melleVan.Core
         Control=0x0001,
         Config=0x0002,
         Statistics=0x0004,
+        PKI=0x0008,
         Admin=0x0010,
         Events=0x0020,
         Policy=0x0080,
@@ -294,4 +296,9 @@ namespace melleVan.Core.UnmanagedCallbackFunctions
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)] 
     public delegate void CallbackNoParam();
+
+    /// <summary>
+    /// What a native notification listener is told about.
+    /// </summary>
+    public enum NotificationType { LicenseUpdate = 0 };
 }

@@ -72,7 +72,7 @@ namespace melleVan.Core
         }
         public bool IsFWAudit { get { return m_activePageIndex == m_idxFWAudit; } }
 
-        public RibbonPanel PanelSheetEx { get { return m_panelNorlalioSheetEx; } }
+        public RibbonPanel PanelSheetEx { get { return m_panelPhionSheetEx; } }
         public RibbonPanel PanelFilter { get { return m_panelFilter; } }
         public RibbonPanel PanelRefresh { get { return m_panelRefresh; } }
         public RibbonPanel PanelConnet { get { return m_panelAsyncConnect; } }
@@ -88,7 +88,7 @@ namespace melleVan.Core
             createIPSToConfPanel();
             
             //Align panels in this C/C++ page
-            m_rtModuleTab.Panels.Add(m_panelNorlalioSheetEx);
+            m_rtModuleTab.Panels.Add(m_panelPhionSheetEx);
 
             // Align panels on the right from here
             m_rtModuleTab.AlignPanelsRight = 4;

@@ -26,7 +26,7 @@ namespace melleVan.Core
 
             // Align panels in this C/C++ page
             m_rtModuleTab.AlignPanelsRight = 3;
-            m_rtModuleTab.Panels.Add(m_panelNorlalioSheetEx);
+            m_rtModuleTab.Panels.Add(m_panelPhionSheetEx);
             m_rtModuleTab.Panels.Add(m_panelFilter);
             m_rtModuleTab.Panels.Add(m_panelRefresh);
             m_rtModuleTab.Panels.Add(m_panelAsyncConnect);

@@ -47,7 +47,7 @@ namespace melleVan.Core
             // Three panels are right-aligned here, one more than in MCControlModule, because of
             // the added connect panel.
             m_rtModuleTab.AlignPanelsRight = 3;
-            m_rtModuleTab.Panels.Add(m_panelNorlalioSheetEx);
+            m_rtModuleTab.Panels.Add(m_panelPhionSheetEx);
             m_rtModuleTab.Panels.Add(m_panelFilter);
             m_rtModuleTab.Panels.Add(m_panelRefresh);
             m_rtModuleTab.Panels.Add(m_panelAsyncConnect);

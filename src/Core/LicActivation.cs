@@ -18,6 +18,19 @@ namespace melleVan.Core
 		public const string RegActivationKey_ProxyPW = "ProxyCred";
 		public const string RegActivationKey_Threshold = "LicExpireThreshold";
 
+		/// <summary>
+		/// Licence states in rising severity; each matches the status bar warning of the same
+		/// number, and NORMAL shows none.
+		/// </summary>
+		public enum LicState
+		{
+			LIC_NORMAL = 0,
+			LIC_FIRST_ERROR = 1,
+			LIC_DEMO = 2,
+			LIC_ALMOST_DEAD = 3,
+			LIC_DEAD = 4
+		}
+
         /// <summary>
         /// The value -1 marks the threshold as not yet read, so a stored value of -1 would be read
         /// again on every get.

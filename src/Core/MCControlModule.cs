@@ -37,7 +37,7 @@ namespace melleVan.Core
             // The right-aligned panel count is 2 here, unlike the 3 in EntegraModule, because this
             // tab adds no connect panel.
             m_rtModuleTab.AlignPanelsRight = 2;
-            m_rtModuleTab.Panels.Add(m_panelNorlalioSheetEx);
+            m_rtModuleTab.Panels.Add(m_panelPhionSheetEx);
             m_rtModuleTab.Panels.Add(m_panelFilter);
             m_rtModuleTab.Panels.Add(m_panelRefresh);
 

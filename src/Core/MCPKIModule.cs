@@ -82,7 +82,7 @@ namespace melleVan.Core
 
         private void m_btnLock_Click(object sender, EventArgs e)
         {
-            nativeModule.nativeModuleInterface.ribbonButtonPressed(m_ctrlNative.HWnd, (uint)PKIButtonIDs.PKI_Lock);
+            nativeModuleInterface.ribbonButtonPressed(m_ctrlNative.HWnd, (uint)PKIButtonIDs.PKI_Lock);
         }
 
         public void m_OnRibbonButtonCallbackEvent(System.Object source,

@@ -316,8 +316,8 @@ namespace melleVan.Core
                     ((PhionaRibbonComboBox)item).SelectDropDownItem((uint)intParam);
                 else if (item is PhionaRibbonSpinner)
                     ((PhionaRibbonSpinner)item).Value = intParam;
-                else if(item is PhionaRibbonDateTime)
-                    ((PhionaRibbonDateTime)item).MFCTime = intParam;
+                else if(item is CaldanorRibbonDateTime)
+                    ((CaldanorRibbonDateTime)item).MFCTime = intParam;
                 else if (item is PhionaRibbonTextBox)
                     ((PhionaRibbonTextBox)item).TextBoxText = string.Format("{0}", intParam);
             }
@@ -356,7 +356,7 @@ namespace melleVan.Core
             // X handler.
             if ((flags & 4194304) != 0)
             {
-                PhionaRibbonButtonCloseable newButton2 = new PhionaRibbonButtonCloseable(strParam);
+                CaldanorRibbonButtonCloseable newButton2 = new CaldanorRibbonButtonCloseable(strParam);
                 newButton2.TextAlignment = TextAlignment.West;
                 newButton2.Tag = (uint)intParam;
                 if (item is PhionaRibbonButton && ((PhionaRibbonButton)item).Style == RibbonButtonStyle.DropDown)

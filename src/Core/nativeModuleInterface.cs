@@ -33,6 +33,13 @@ namespace melleVan.Core
 			int sessionID);
 
 		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
+		public static extern IntPtr createManagedModuleWithCallbackStruct(CaldanorDllCallbackWrapper.DLL_CALLBACKS callbackStruct, UInt16 isMultiClient, UInt32 moduleID,
+			int sessionID);
+
+		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
+		public static extern int ManagedModuleAction(IntPtr module, UInt32 action, StringBuilder result, int resultLen);
+
+		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
 		public static extern int destroyModule(int sessionId, IntPtr wnd);
 		
 		[DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]

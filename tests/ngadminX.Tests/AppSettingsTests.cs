@@ -23,7 +23,7 @@ namespace ngadminX.Tests
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree(AppSettings.RegistryRoot + "\\" + Section, false);
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Barracuda\ngadmin\" + Section, false);
             }
         }
 
@@ -43,7 +43,7 @@ namespace ngadminX.Tests
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree(AppSettings.RegistryRoot + "\\" + Section, false);
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Barracuda\ngadmin\" + Section, false);
             }
         }
 

@@ -6,7 +6,7 @@ namespace System.Windows.Forms
 	/// Button with a 16 by 16 close area in its top right corner that raises CloseClick instead of
 	/// Click.
 	/// </summary>
-	public class CaldanorRibbonButtonCloseable : CaldanorRibbonButton
+	public class CaldanorRibbonButtonCloseable : PhionaRibbonButton
 	{
 		protected System.Drawing.Rectangle _closeButtonBounds;
 		protected bool _closeButtonHightlighted;
@@ -96,6 +96,7 @@ namespace System.Windows.Forms
 			// Close fires only when the press and the click both fall inside the close area.
 			if (_closeButtonPressed && CloseButtonBounds.Contains(e.Location) && (CloseClick != null))
 			{
+				_closeButtonPressed = false;
 				CloseClick.Invoke(this, e);
 			}
 			else

@@ -11,7 +11,7 @@ using System.Drawing;
 namespace System.Windows.Forms
 {
     using Size = System.Drawing.Size;
-	public class CaldanorRibbonDateTime : CaldanorRibbonItem
+	public class CaldanorRibbonDateTime : PhionaRibbonItem
 	{
 		private DateTimePicker _actualTimeBox = null;
 		private DateTimePicker _actualDateBox = null;
@@ -100,7 +100,7 @@ namespace System.Windows.Forms
 		{
 			get
 			{
-				return(_timeText);
+				return _value.ToString();
 			}
 			set
 			{
@@ -182,7 +182,7 @@ namespace System.Windows.Forms
 		}
 
 		/// <summary>
-		/// it's called, when CaldanorRibbonItem has recalculates it's position und size
+		/// it's called, when PhionaRibbonItem has recalculates it's position und size
 		/// </summary>
 		/// <param name="bounds">rectangle of placement</param>
 		public override void SetBounds(Rectangle bounds)
@@ -267,16 +267,16 @@ namespace System.Windows.Forms
 			}
 			else
 			{
-				// In Panel mode only the panel's shared CaldanorSmallButtonWidth can grow;
+				// In Panel mode only the panel's shared PhionaSmallButtonWidth can grow;
 				// LastMeasuredSize is not set and keeps its previous value. In Button mode the
 				// width is at least DefItemSize.Width.
-				switch (RibbonPanel.CaldanorButtonWidthMode)
+				switch (RibbonPanel.PhionaButtonWidthMode)
 				{
-					case CaldanorButtonWidthToTextMode.Panel:
-						if (OwnerPanel.CaldanorSmallButtonWidth < calculatedSize.Width)
-							OwnerPanel.CaldanorSmallButtonWidth = calculatedSize.Width;
+					case PhionaButtonWidthToTextMode.Panel:
+						if (OwnerPanel.PhionaSmallButtonWidth < calculatedSize.Width)
+							OwnerPanel.PhionaSmallButtonWidth = calculatedSize.Width;
 						break;
-					case CaldanorButtonWidthToTextMode.Button:
+					case PhionaButtonWidthToTextMode.Button:
 						SetLastMeasuredSize(new Size(Math.Max(calculatedSize.Width, DefItemSize.Width), DefItemSize.Height));
 						break;
 				}
@@ -289,7 +289,7 @@ namespace System.Windows.Forms
 
 		#region _ICaldanorCanvasElement_ methods for UIX
 		/// <summary>
-		/// it's called, when mouse enter CaldanorRibbonItem
+		/// it's called, when mouse enter PhionaRibbonItem
 		/// </summary>
 		/// <param name="e"></param>
 		public override void OnMouseEnter(MouseEventArgs e)
@@ -307,7 +307,7 @@ namespace System.Windows.Forms
 		}
 
 		/// <summary>
-		/// it's called, when mouse leave CaldanorRibbonItem
+		/// it's called, when mouse leave PhionaRibbonItem
 		/// </summary>
 		/// <param name="e"></param>
 		public override void OnMouseLeave(MouseEventArgs e)
@@ -321,7 +321,7 @@ namespace System.Windows.Forms
 		}
 
 		/// <summary>
-		/// it's called, when mouse down CaldanorRibbonItem
+		/// it's called, when mouse down PhionaRibbonItem
 		/// </summary>
 		/// <param name="e"></param>
 		public override void OnMouseDown(MouseEventArgs e)

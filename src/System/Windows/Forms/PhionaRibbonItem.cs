@@ -11,8 +11,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using phiona;
-using phiona.Structures;
 
 
 namespace System.Windows.Forms
@@ -29,7 +27,7 @@ namespace System.Windows.Forms
         /// Upper limit for icon size through DefImageSize; SetBounds also centres a labelled icon
         /// inside a slot of this width.
         /// </summary>
-        protected static Size _phionaSizeImageSmall = melleVan.Core.phionaModule.WiderIconSize;
+        protected static Size _phionaSizeImageSmall = melleVan.Core.RibbonIcons.WiderIconSize;
 
         TextAlignment _textAlignment;
         private bool _DisplayText=true;
@@ -202,7 +200,7 @@ namespace System.Windows.Forms
         {
             get
             {
-                return TextAlignment.West;
+                return _textAlignment;
             }
             set { _textAlignment = value; }
         }
@@ -262,8 +260,8 @@ namespace System.Windows.Forms
 
                 // A closeable button gets its close mark drawn last, on top of the image and
                 // label.
-                if (this is PhionaRibbonButtonCloseable)
-                    this.Owner.Renderer.DrawCloseX(e.Graphics, (PhionaRibbonButtonCloseable)this);
+                if (this is CaldanorRibbonButtonCloseable)
+                    this.Owner.Renderer.DrawCloseX(e.Graphics, (CaldanorRibbonButtonCloseable)this);
 
             }
             catch (Exception)
@@ -541,7 +539,7 @@ namespace System.Windows.Forms
         {
             // Asserts that buttons are sized in Button width mode.
             melleVan.Assert.AreEqual(RibbonPanel.PhionaButtonWidthMode, PhionaButtonWidthToTextMode.Button);
-            for (int i = 0; i < panel.Items.Count - 1; i++)
+            for (int i = 0; i < panel.Items.Count; i++)
             {
 
                 // Each visible, non-individually sized PhionaRibbonItem gets the panel's

@@ -22,23 +22,23 @@ namespace System.Windows.Forms
 		/// Shared by all panels and filled lazily by loadIcons on first use.
 		/// </summary>
 		public static ImageList m_iconsBig;
-		private CaldanorRibbonButton m_btnSelectPolicy;
-		private CaldanorRibbonButton m_btnPolicyAlways;
-		private CaldanorRibbonButton m_btnPolicyActive;
-		private CaldanorRibbonButton m_btnPolicyNever;
-		private CaldanorRibbonButton m_btnRefresh;
-		private CaldanorRibbonSpinner m_spinMaxEntries;
-		private CaldanorRibbonButton m_RefreshPanelText;
+		private PhionaRibbonButton m_btnSelectPolicy;
+		private PhionaRibbonButton m_btnPolicyAlways;
+		private PhionaRibbonButton m_btnPolicyActive;
+		private PhionaRibbonButton m_btnPolicyNever;
+		private PhionaRibbonButton m_btnRefresh;
+		private PhionaRibbonSpinner m_spinMaxEntries;
+		private PhionaRibbonButton m_RefreshPanelText;
 		private bool m_ShowRefreshPanelText=true;
-		private CaldanorRibbonButton m_btnFilterSync;
-		private CaldanorRibbonButton m_btnFilterTab1;
-		private CaldanorRibbonButton m_btnFilterTab2;
-		private CaldanorRibbonButton m_btnFilterTab3;
-		private CaldanorRibbonButton m_btnFilterMange;
+		private PhionaRibbonButton m_btnFilterSync;
+		private PhionaRibbonButton m_btnFilterTab1;
+		private PhionaRibbonButton m_btnFilterTab2;
+		private PhionaRibbonButton m_btnFilterTab3;
+		private PhionaRibbonButton m_btnFilterMange;
 		private NorlalioRibbonFixedDropDownItem m_btnFilterSave;
 		private NorlalioRibbonFixedDropDownItem m_btnFilterClear;
 
-		private List<CaldanorRibbonItem> m_customItems;
+		private List<PhionaRibbonItem> m_customItems;
 		private ImageList m_iconsCustom;
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace System.Windows.Forms
 				m_flags &= ~(uint)value;
 			}
 		}
-		public CaldanorRibbonSpinner MaxEntries
+		public PhionaRibbonSpinner MaxEntries
 		{
 			get { return m_spinMaxEntries; }
 		}
@@ -131,7 +131,7 @@ namespace System.Windows.Forms
 		void addCustomControlAfter(RefreshFilterFlags defaultItemTag)
 		{
 			if (m_customItems == null || m_customItemsOrder == null) return;
-			foreach (CaldanorRibbonItem item in m_customItems)
+			foreach (PhionaRibbonItem item in m_customItems)
 			{
 				RefreshFilterFlags retval;
 				if (m_customItemsOrder.TryGetValue((uint)item.Tag, out retval))
@@ -152,7 +152,7 @@ namespace System.Windows.Forms
 			// Custom items with no order entry go before all built-in items.
 			if (m_customItems != null)
 			{
-				foreach (CaldanorRibbonItem item in m_customItems)
+				foreach (PhionaRibbonItem item in m_customItems)
 				{
 					if (m_customItemsOrder == null || ! m_customItemsOrder.ContainsKey((uint)item.Tag))
 						Items.Add(item);
@@ -160,7 +160,7 @@ namespace System.Windows.Forms
 			}
 			if (hasFlag(RefreshFilterFlags.FilterSync))
 			{
-				m_btnFilterSync = new CaldanorRibbonButton("Sync Filter", m_iconsBig.Images[(int)RefreshFilterIcons.FilterSyncBig]);
+				m_btnFilterSync = new PhionaRibbonButton("Sync Filter", m_iconsBig.Images[(int)RefreshFilterIcons.FilterSyncBig]);
 				m_btnFilterSync.HideTextWhenSmall = true;
 				m_btnFilterSync.CalcIndividualWidth = true;
 				Items.Add(m_btnFilterSync);
@@ -171,7 +171,7 @@ namespace System.Windows.Forms
 			if (hasFlag(RefreshFilterFlags.FilterManage))
 			{
 				// Text is empty because this drop-down shows only its icon.
-				m_btnFilterMange = new CaldanorRibbonButton("", m_iconsBig.Images[(int)RefreshFilterIcons.FilterMangageBig]);
+				m_btnFilterMange = new PhionaRibbonButton("", m_iconsBig.Images[(int)RefreshFilterIcons.FilterMangageBig]);
 				m_btnFilterMange.HideTextWhenSmall = true;
 				m_btnFilterMange.CalcIndividualWidth = true;
 				m_btnFilterMange.Style = RibbonButtonStyle.DropDown;
@@ -198,7 +198,7 @@ namespace System.Windows.Forms
 			}
 			if (hasFlag(RefreshFilterFlags.FilterTab1))
 			{
-				m_btnFilterTab1 = new CaldanorRibbonButton("Filter1", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
+				m_btnFilterTab1 = new PhionaRibbonButton("Filter1", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
 				m_btnFilterTab1.HideTextWhenSmall = true;
 				m_btnFilterTab1.CalcIndividualWidth = true;
 				Items.Add(m_btnFilterTab1);
@@ -212,7 +212,7 @@ namespace System.Windows.Forms
 
 			if (hasFlag(RefreshFilterFlags.FilterTab2))
 			{
-				m_btnFilterTab2 = new CaldanorRibbonButton("Filter2", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
+				m_btnFilterTab2 = new PhionaRibbonButton("Filter2", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
 				m_btnFilterTab2.HideTextWhenSmall = true;
 				m_btnFilterTab2.CalcIndividualWidth = true;
 				Items.Add(m_btnFilterTab2);
@@ -225,7 +225,7 @@ namespace System.Windows.Forms
 			if (hasFlag(RefreshFilterFlags.FilterTab3))
 			{
 				// Tabs 2 and 3 reuse the tab 1 icon.
-				m_btnFilterTab3 = new CaldanorRibbonButton("Filter3", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
+				m_btnFilterTab3 = new PhionaRibbonButton("Filter3", m_iconsBig.Images[(int)RefreshFilterIcons.FilterTab1Big]);
 				m_btnFilterTab3.HideTextWhenSmall = true;
 				m_btnFilterTab3.ToolTip = "Edit Table layout";
 				m_btnFilterTab3.CalcIndividualWidth = true;
@@ -239,7 +239,7 @@ namespace System.Windows.Forms
 			{
 				// Static text item whose content and visibility come later from the native module
 				// through m_OnRibbonButtonEvent.
-				m_RefreshPanelText = new CaldanorRibbonButton("");
+				m_RefreshPanelText = new PhionaRibbonButton("");
 				Items.Add(m_RefreshPanelText);
 				m_RefreshPanelText.Static = true;
 				m_RefreshPanelText.CalcIndividualWidth = true;
@@ -251,7 +251,7 @@ namespace System.Windows.Forms
 			{
 				// Starts at 100 and ranges 10 to 500 with a step of 20, going by the argument
 				// order.
-				m_spinMaxEntries = new CaldanorRibbonSpinner("Max Entries:", 100, 10, 500, 20);
+				m_spinMaxEntries = new PhionaRibbonSpinner("Max Entries:", 100, 10, 500, 20);
 				Items.Add(m_spinMaxEntries);
 				m_spinMaxEntries.TextBoxTextChanged += this.m_spinMaxEntries_TextBoxTextChanged;
 			}
@@ -259,7 +259,7 @@ namespace System.Windows.Forms
 
 			if (hasFlag(RefreshFilterFlags.SelectPolicy))
 			{
-				m_btnSelectPolicy = new CaldanorRibbonButton();
+				m_btnSelectPolicy = new PhionaRibbonButton();
 				m_btnSelectPolicy.HideTextWhenSmall = true;
 				m_btnSelectPolicy.CalcIndividualWidth = true;
 				m_btnSelectPolicy.Style = RibbonButtonStyle.DropDown;
@@ -267,7 +267,7 @@ namespace System.Windows.Forms
 
 				if (hasFlag(RefreshFilterFlags.SelectActive))
 				{
-					m_btnPolicyActive = new CaldanorRibbonButton("Refresh if active", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Active]);
+					m_btnPolicyActive = new PhionaRibbonButton("Refresh if active", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Active]);
 					m_btnPolicyActive.TextAlignment = TextAlignment.West;
 					m_btnPolicyActive.ToolTip = "Refresh if active";
 					m_btnPolicyActive.Tag = (uint)RefreshFilterFlags.SelectActive;
@@ -277,7 +277,7 @@ namespace System.Windows.Forms
 				}
 				if (hasFlag(RefreshFilterFlags.SelectAlways))
 				{
-					m_btnPolicyAlways = new CaldanorRibbonButton("Refresh always", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Always]);
+					m_btnPolicyAlways = new PhionaRibbonButton("Refresh always", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Always]);
 					m_btnPolicyAlways.TextAlignment = TextAlignment.West;
 					m_btnPolicyAlways.ToolTip = "Always refresh";
 					m_btnPolicyAlways.Tag = (uint)RefreshFilterFlags.SelectAlways;
@@ -287,7 +287,7 @@ namespace System.Windows.Forms
 				}
 				if (hasFlag(RefreshFilterFlags.SelectNever))
 				{
-					m_btnPolicyNever = new CaldanorRibbonButton("No Auto Refresh", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Never]);
+					m_btnPolicyNever = new PhionaRibbonButton("No Auto Refresh", m_iconsBig.Images[(int)RefreshFilterIcons.Small_Never]);
 					m_btnPolicyNever.TextAlignment = TextAlignment.West;
 					m_btnPolicyNever.ToolTip = "never refresh";
 					m_btnPolicyNever.Tag = (uint)RefreshFilterFlags.SelectNever;
@@ -302,7 +302,7 @@ namespace System.Windows.Forms
 			addCustomControlAfter(RefreshFilterFlags.SelectPolicy);
 			if (hasFlag(RefreshFilterFlags.Refresh))
 			{
-				m_btnRefresh = new CaldanorRibbonButton("Refresh (F5)", m_iconsBig.Images[(int)RefreshFilterIcons.RefreshBig]);
+				m_btnRefresh = new PhionaRibbonButton("Refresh (F5)", m_iconsBig.Images[(int)RefreshFilterIcons.RefreshBig]);
 				m_btnRefresh.HideTextWhenSmall = true;
 				m_btnRefresh.CalcIndividualWidth = true;
 				Items.Add(m_btnRefresh);
@@ -324,8 +324,7 @@ namespace System.Windows.Forms
 
 		private void m_btnSelectPolicy_Changed(object sender, EventArgs e)
 		{
-			// The using disposes the clicked drop-down entry when this handler returns.
-			using (CaldanorRibbonButton btnSource = (sender as CaldanorRibbonButton))
+			PhionaRibbonButton btnSource = (sender as PhionaRibbonButton);
 			{
 				m_btnSelectPolicy.Text = btnSource.Text;
 				switch ((uint)btnSource.Tag)
@@ -362,18 +361,18 @@ namespace System.Windows.Forms
 			// as the pause command instead of a refresh.
 			if (sender == m_btnRefresh && (m_btnRefresh.Text == "Resume" || m_btnRefresh.Text == "Pause"))
 				EmulatePauseClick();
-			else if (m_customItems != null && m_customItems.Contains(sender as CaldanorRibbonButton))
-				nativeModuleInterface.ribbonButtonPressed(HWnd, Convert.ToUInt32((sender as CaldanorRibbonButton).Tag));
+			else if (m_customItems != null && m_customItems.Contains(sender as PhionaRibbonButton))
+				nativeModuleInterface.ribbonButtonPressed(HWnd, Convert.ToUInt32((sender as PhionaRibbonButton).Tag));
 			else
-				nativeModuleInterface.ribbonButtonPressed(HWnd, m_RefreshItemIdBase | Convert.ToUInt32((sender as CaldanorRibbonButton).Tag));
+				nativeModuleInterface.ribbonButtonPressed(HWnd, m_RefreshItemIdBase | Convert.ToUInt32((sender as PhionaRibbonButton).Tag));
 
 		}
 		public void m_Xbtn_Click(object sender, EventArgs e)
 		{
-			if (m_customItems != null && m_customItems.Contains(sender as CaldanorRibbonButton))
-				nativeModuleInterface.ribbonButtonPressed(HWnd, Convert.ToUInt32((sender as CaldanorRibbonButton).Tag) + 1);
+			if (m_customItems != null && m_customItems.Contains(sender as PhionaRibbonButton))
+				nativeModuleInterface.ribbonButtonPressed(HWnd, Convert.ToUInt32((sender as PhionaRibbonButton).Tag) + 1);
 			else
-				nativeModuleInterface.ribbonButtonPressed(HWnd, m_RefreshItemIdBase | Convert.ToUInt32((sender as CaldanorRibbonButton).Tag) + 1);
+				nativeModuleInterface.ribbonButtonPressed(HWnd, m_RefreshItemIdBase | Convert.ToUInt32((sender as PhionaRibbonButton).Tag) + 1);
 		}
 
 		/// <summary>
@@ -384,13 +383,13 @@ namespace System.Windows.Forms
 		{
 			m_iconsBig = new ImageList();
 			m_iconsBig.ColorDepth = ColorDepth.Depth32Bit;
-			m_iconsBig.ImageSize = caldanorModule.DefaultIconTileSize;
+			m_iconsBig.ImageSize = phionaModule.DefaultIconTileSize;
 
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Bitmap bitmap = new Bitmap(assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_RefreshBig.png"));
-			for (int i = 0; i < bitmap.Width; i += caldanorModule.DefaultIconTileSize.Width)
+			for (int i = 0; i < bitmap.Width; i += phionaModule.DefaultIconTileSize.Width)
 			{
-				m_iconsBig.Images.Add(bitmap.Clone(new Rectangle(i, 0, caldanorModule.DefaultIconTileSize.Width, caldanorModule.DefaultIconTileSize.Height), bitmap.PixelFormat));
+				m_iconsBig.Images.Add(bitmap.Clone(new Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bitmap.PixelFormat));
 			}
 
 		}
@@ -402,7 +401,7 @@ namespace System.Windows.Forms
 		}
 
 
-		public bool addCustomItem(CaldanorRibbonItem item, uint id, bool defaultClickHandler)
+		public bool addCustomItem(PhionaRibbonItem item, uint id, bool defaultClickHandler)
 		{
 			return addCustomItem(item, id, defaultClickHandler, RefreshFilterFlags.JustCreate);
 		}
@@ -410,12 +409,12 @@ namespace System.Windows.Forms
 		/// Returns false if the id uses the base bit or is already registered, so one id maps to
 		/// exactly one item.
 		/// </summary>
-		public bool addCustomItem(CaldanorRibbonItem item, uint id, bool defaultClickHandler, RefreshFilterFlags addAfter)
+		public bool addCustomItem(PhionaRibbonItem item, uint id, bool defaultClickHandler, RefreshFilterFlags addAfter)
 		{
 			if ((id & RefreshFilterPanel.m_RefreshItemIdBase) != 0)
 				return false;
 			if (m_customItems == null)
-				m_customItems = new List<CaldanorRibbonItem>();
+				m_customItems = new List<PhionaRibbonItem>();
 			foreach (var i in m_customItems)
 				if ((uint)i.Tag == id)
 					return false;
@@ -451,7 +450,7 @@ namespace System.Windows.Forms
 		public void m_OnRibbonButtonEvent(object source, uint idButton, IntPtr caption, int imageIndex, uint flags)
 		{
 			string s = Marshal.PtrToStringAnsi(caption);
-			CaldanorRibbonItem item = null;
+			PhionaRibbonItem item = null;
 			ImageList.ImageCollection imageCollection = null;
 
 			switch (idButton)

@@ -136,6 +136,17 @@ namespace System.Windows.Forms
         RefreshActivePaused = 24,
         RefreshAlwaysPaused = 25,
         TableSync = 26,
+
+        // Names the refresh and filter panel uses for the same tiles of idb_RefreshBig.png.
+        RefreshBig = RefreshNow,
+        Small_Active = RefreshActive,
+        Small_Always = RefreshAlways,
+        Small_Never = RefreshOff,
+        FilterTab1Big = FilterOn,
+        FilterMangageBig = FilterManage,
+        FilterSaveBig = FilterSave,
+        FilterClearBig = FilterClear,
+        FilterSyncBig = TableSync,
     };
 
     public enum RefreshFilterFlags : UInt32
@@ -159,6 +170,16 @@ namespace System.Windows.Forms
         FilterTab3          = 0x0400,
         FilterSync          = 0x0040,
         FilterManage        = 0x0800,
+        FilterSave          = 0x1000,
+        FilterClear         = 0x4000,
+
+        /// <summary>
+        /// Flags of a native update for the panel text, as in the ribbon callback flags: Enable,
+        /// Disable and SetCaption.
+        /// </summary>
+        COMMAND_NEWTEXT     = 0x00000001,
+        COMMAND_ENABLED     = 0x00010000,
+        COMMAND_DISABLED    = 0x00020000,
         /// <summary>
         /// JustCreate takes the top bit, 0x80000000, which fits only because the type is UInt32.
         /// </summary>

@@ -1,0 +1,261 @@
+/*
+ * The main window: one tab per session (a SessionFrame) in its chrome tab control. It keeps the
+ * list of open sessions, finds sessions by id, address or user, titles itself after the active
+ * tab, forwards the session keys (F5, Tab, Space) to the active session and closes tabs only
+ * where every module agrees; closing the window with several sessions open asks first.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using melleVan.Core;
+using melleVan.Core.CloseMessage;
+using TabItem = melleVan.Controls.TabItem;
+
+namespace melleVan
+{
+    public partial class MainFrame : Window
+    {
+        public SessionFrame m_activeSession;
+        public bool m_allSessionsClosing;
+        private readonly HashSet<int> m_pendingBoxWizards = new HashSet<int>();
+
+        public MainFrame()
+        {
+            InitializeComponent();
+            OpenSessions = new OpenSessionsCollection();
+            ClosingTabIndex = -1;
+        }
+
+        public Controls.ChromeTabControl ChromeTabCtrl
+        {
+            get { return m_tabControl; }
+        }
+
+        /// <summary>
+        /// Index of the tab being closed, so dialogs can show it; -1 while none is.
+        /// </summary>
+        public int ClosingTabIndex { get; set; }
+
+        public OpenSessionsCollection OpenSessions { get; private set; }
+
+        public IEnumerable<SessionInformation> ActiveSessions
+        {
+            get { return OpenSessions; }
+        }
+
+        public SessionFrame ActiveSession
+        {
+            get
+            {
+                TabItem tab = m_tabControl.SelectedItem as TabItem;
+                return tab != null ? tab.Content as SessionFrame : null;
+            }
+        }
+
+        private IEnumerable<SessionFrame> SessionFrames
+        {
+            get { return m_tabControl.Items.OfType<TabItem>().Select(t => t.Content).OfType<SessionFrame>(); }
+        }
+
+        public void AddToOpenSessions(SessionInformation info)
+        {
+            OpenSessions.Add(info);
+        }
+
+        /// <summary>
+        /// Opens a logged-in session in a new tab and shows its module desiredModule.
+        /// </summary>
+        public void addSession(SessionMode mode, ISessionCommunication com, uint desiredModule)
+        {
+            TabItem tab = new TabItem();
+            m_tabControl.Items.Add(tab);
+            AddToOpenSessions(new SessionInformation(com.SessionID, com.ServerIP, mode, com.ServerName, true, com.LoginName));
+            SessionFrame frame = new SessionFrame(com, tab);
+            tab.Header = frame.Title;
+            tab.Content = frame;
+            m_tabControl.SelectedItem = tab;
+            frame.ActivateDesiredModel(desiredModule);
+        }
+
+        public SessionFrame FindSessionFrame(int sessionId)
+        {
+            return SessionFrames.FirstOrDefault(f => f.SessionId == sessionId);
+        }
+
+        /// <summary>
+        /// The open session of user on server, brought to the front if activate is set; null if
+        /// there is none.
+        /// </summary>
+        public SessionFrame findSession(string server, string user, bool activate)
+        {
+            SessionInformation info = OpenSessions.FirstOrDefault(si => si.Server == server && si.UserName == user);
+            SessionFrame frame = info != null ? FindSessionFrame(info.SessionID) : null;
+            if (frame != null && activate)
+                m_tabControl.SelectedItem = frame.GetTabItem;
+            return frame;
+        }
+
+        public SessionInformation findSessionInfo(int sessionId)
+        {
+            return OpenSessions.FirstOrDefault(si => si.SessionID == sessionId);
+        }
+
+        public SessionInformation getActiveSession()
+        {
+            return ActiveSession != null ? findSessionInfo(ActiveSession.SessionId) : null;
+        }
+
+        public bool IsSessionActive(SessionFrame frame)
+        {
+            return frame != null && ActiveSession == frame;
+        }
+
+        public int CountOpenSessions()
+        {
+            return OpenSessions.Count;
+        }
+
+        /// <summary>
+        /// Whether the box setup wizard of the session still waits to be run.
+        /// </summary>
+        public bool IsBoxWizardPending(int sessionId)
+        {
+            return m_pendingBoxWizards.Contains(sessionId);
+        }
+
+        public string getCaption()
+        {
+            TabItem tab = m_tabControl.SelectedItem as TabItem;
+            IChromeTabContent content = tab != null ? tab.Content as IChromeTabContent : null;
+            if (content == null || (content is SessionFrame && ((SessionFrame)content).ActiveModule == null))
+                return Themes.CI.Product;
+            return content.Caption;
+        }
+
+        public void UpdateTitle()
+        {
+            Title = getCaption();
+        }
+
+        /// <summary>
+        /// Tells the native module on top of the active session whether it is in front (true)
+        /// or covered by a pop-up of the client (false), so it pauses its updates meanwhile.
+        /// </summary>
+        public void post_ActiveModuleMsg(bool active)
+        {
+            SessionFrame frame = ActiveSession;
+            if (frame != null && frame.ActiveNativeModuleHWnd != IntPtr.Zero)
+                nativeModuleInterface.OnSessionModuleOnTop(frame.SessionId, frame.ActiveNativeModuleHWnd, active ? 0 : 1);
+        }
+
+        private void m_tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.Source != m_tabControl)
+                return;
+            m_activeSession = ActiveSession;
+            if (m_activeSession != null && m_activeSession.ActiveModule != null)
+                m_activeSession.ActiveModule.moduleChanged();
+            foreach (SessionFrame frame in SessionFrames)
+                frame.UpdateTabHighlight();
+            UpdateTitle();
+        }
+
+        private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.System && (e.SystemKey == Key.LeftAlt || e.SystemKey == Key.RightAlt))
+            {
+                if (!e.IsRepeat) App.Instance.HotKeywindow.CreateTabHotKeys();
+                return;
+            }
+            if (e.Key == Key.System && e.SystemKey >= Key.D1 && e.SystemKey <= Key.D9)
+            {
+                int index = e.SystemKey - Key.D1;
+                if (index < m_tabControl.Items.Count) m_tabControl.SelectedIndex = index;
+                e.Handled = true;
+                return;
+            }
+            SessionFrame frame = ActiveSession;
+            if (frame == null || Keyboard.FocusedElement is TextBox)
+                return;
+            if (e.Key == Key.F5)
+            {
+                frame.RefreshActiveModule();
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Tab && (Keyboard.Modifiers & ModifierKeys.Control) == 0)
+            {
+                frame.TabNextFocus((Keyboard.Modifiers & ModifierKeys.Shift) != 0);
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Space)
+            {
+                frame.SendSpaceKeyEventToActiveModule();
+                e.Handled = true;
+            }
+        }
+
+        private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.System && (e.SystemKey == Key.LeftAlt || e.SystemKey == Key.RightAlt))
+                App.Instance.HotKeywindow.Hide();
+        }
+
+        /// <summary>
+        /// Closes the tab if its content agrees, and disposes the content.
+        /// </summary>
+        public bool CloseTab(TabItem tab)
+        {
+            ClosingTabIndex = m_tabControl.Items.IndexOf(tab);
+            try
+            {
+                SessionFrame frame = tab.Content as SessionFrame;
+                if (frame != null && !frame.canClose())
+                    return false;
+                if (frame != null)
+                {
+                    SessionInformation info = findSessionInfo(frame.SessionId);
+                    if (info != null) OpenSessions.Remove(info);
+                }
+                if (tab.Content is IDisposable)
+                    ((IDisposable)tab.Content).Dispose();
+                tab.Content = null;
+                m_tabControl.Items.Remove(tab);
+                return true;
+            }
+            finally
+            {
+                ClosingTabIndex = -1;
+            }
+        }
+
+        private void CloseTab_Click(object sender, RoutedEventArgs e)
+        {
+            TabItem tab = ((FrameworkElement)sender).TemplatedParent as TabItem;
+            if (tab != null)
+                CloseTab(tab);
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (SessionFrames.Count() > 1 && CloseMultipleTabs.ShowMessage() != CloseMultipleTabs.IDOK)
+            {
+                e.Cancel = true;
+                return;
+            }
+            m_allSessionsClosing = true;
+            foreach (TabItem tab in m_tabControl.Items.OfType<TabItem>().ToList())
+            {
+                if (!CloseTab(tab))
+                {
+                    m_allSessionsClosing = false;
+                    e.Cancel = true;
+                    return;
+                }
+            }
+        }
+    }
+}
