@@ -288,7 +288,7 @@ namespace melleVan {
                 this.Left = center.X - (this.Width / 2);
                 this.Top = center.Y - (this.Height / 2);
 
-                App.Instance.MainFrameWnd.post_ActiveModuleMsg(true);
+                App.Instance.MainFrameWnd.post_ActiveModuleMsg(false);
                 this.Topmost = true;
                 this.Show();
             }
@@ -300,7 +300,7 @@ namespace melleVan {
                 this.Topmost = false;
                 this.Hide();
 
-                App.Instance.MainFrameWnd.post_ActiveModuleMsg(false);
+                App.Instance.MainFrameWnd.post_ActiveModuleMsg(true);
             }
         }
 

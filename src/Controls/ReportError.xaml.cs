@@ -331,7 +331,7 @@ namespace melleVan.Controls
                 {
                     runtime = runtime + "Time of crash: " + DateTime.Now.ToLongDateString() + " - " + DateTime.Now.ToLongTimeString() + "\r\n";
                     // The number of tab items is reported as the number of open sessions.
-                    runtime = runtime + "Active sessions: " + App.Instance.MainFrameWnd.m_tabControl.Items.Count.ToString() + "\r\n";
+                    runtime = runtime + "Active sessions: " + App.Instance.MainFrameWnd.ChromeTabCtrl.Items.Count.ToString() + "\r\n";
                     // ActiveSession and ActiveModule can be null, so the line is added only when
                     // both exist.
                     if (App.Instance.MainFrameWnd.ActiveSession != null && App.Instance.MainFrameWnd.ActiveSession.ActiveModule != null)

@@ -22,9 +22,6 @@ namespace melleVan.Core
         public override void Refresh()
         {
             base.Refresh();
-
-            if (m_panelRefresh == null)
-                nativeModuleInterface.ribbonButtonPressed(m_ctrlNative.HWnd, 8320 );
         }
     }
 }

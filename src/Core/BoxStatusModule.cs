@@ -14,14 +14,9 @@ namespace melleVan.Core
 
         #region Overridden stuff
 
-        /// <summary>
-        /// Without a refresh panel, asks the native side to refresh directly with its refresh
-        /// command ID.
-        /// </summary>
         public override void Refresh()
         {
             base.Refresh();
-            if (m_panelRefresh == null) nativeModuleInterface.ribbonButtonPressed(m_ctrlNative.HWnd, 8320u);
         }
         #endregion
     }

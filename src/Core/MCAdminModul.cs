@@ -293,7 +293,7 @@ namespace melleVan.Core
                 // the message to show. Otherwise the data is reloaded.
                 if (nativeModuleInterface.ManagedModuleAction(m_nativeManagedModule, (uint)((System.Windows.Forms.PhionaRibbonButton)sender).Tag, sb, sb.Capacity) == 0)
                 {
-                    melleVan.Core.App.MessageBox(sb.ToString());
+                    melleVan.App.MessageBox(sb.ToString());
                 }
                 else
                 {
@@ -384,8 +384,8 @@ namespace melleVan.Core
             System.Windows.Forms.PhionaRibbonItem realButton = null;
             System.Windows.Forms.ImageList.ImageCollection il = null;
 
-            // The case values match MCAdminButtonIDs. The whole-module ID 99 is ignored, and an
-            // unknown ID is passed on with a null button and image list.
+            // The case values match MCAdminButtonIDs. The whole-module ID 99 and unknown IDs are
+            // ignored.
             switch (idButton)
             {
                 case 1:
@@ -411,7 +411,7 @@ namespace melleVan.Core
                 case 99:
                     return;
                 default:
-                    break;
+                    return;
             }
 
             nativeModuleBase.OnRibbonButtonCallback(realButton, il, s, imageIndex, flags);
@@ -662,7 +662,7 @@ namespace melleVan.Core
             }
             catch (Exception)
             {
-                melleVan.Core.App.MessageBox(String.Format("Error fetching data for {0}", inst.ID));
+                melleVan.App.MessageBox(String.Format("Error fetching data for {0}", inst.ID));
             }
             return inst;
         }
@@ -708,7 +708,7 @@ namespace melleVan.Core
                     string str;
                     if (!admin.IsSingleInstance) str = String.Format("Do you really want do delete all {0} Instances of {1}", admin.Admins.Count, admin.Login);
                     else str = String.Format("Do you really want to delete {0}", admin.Login);
-                    if (melleVan.Core.App.MessageBox(str, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    if (melleVan.App.MessageBox(str, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
                         bool bDeleted = false;
                         // Each instance is deleted separately. The tree is rebuilt after every
@@ -769,7 +769,7 @@ namespace melleVan.Core
 
                 case AdminAction.Delete:
                     String str = String.Format("Do you really want to delete {0}", adminInst.Login);
-                    if (melleVan.Core.App.MessageBox(str, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    if (melleVan.App.MessageBox(str, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
                         if (xDeleteAdmin(m_nativeManagedModule, adminInst.ID) != 0)
                             LoadData();

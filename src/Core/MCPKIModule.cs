@@ -103,6 +103,8 @@ namespace melleVan.Core
                     ribbonButtonImages = m_ilLockState.Images;
                     break;
             }
+            if (ribbonButton == null)
+                return;
             String sCaption = Marshal.PtrToStringAnsi(strCaption);
             nativeModuleBase.OnRibbonButtonCallback(ribbonButton, ribbonButtonImages, sCaption, imageIndex, flags);
         }

@@ -156,6 +156,8 @@ namespace melleVan.Core
         // Dispose-Pattern
         public void Dispose()
         {
+            if (m_statusBarBoxClockTimer != null) m_statusBarBoxClockTimer.Dispose();
+            if (m_statusBarNotificationPopupTimer != null) m_statusBarNotificationPopupTimer.Dispose();
             m_NotificationArea.Dispose();
             int sessionId = m_sessionComm.SessionID;
 
@@ -180,8 +182,8 @@ namespace melleVan.Core
             // Names are unregistered before the host is released because they were registered on
             // this control's own name scope.
             this.UnregisterName(this.m_wfHost.Name);
-            m_wfHost.Dispose();
             m_wfHost.Child = null;
+            m_wfHost.Dispose();
             m_wfHost = null;
 
 
@@ -1248,6 +1250,8 @@ namespace melleVan.Core
                 }
                 else
                 {
+                    if (mod is managedModule && !mod.Created)
+                        ((managedModule)mod).Create();
                     m_moduleHost.Child = mod.ModuleControl;
                     mod.RefreshStatusBar();
                     mod.moduleChanged();

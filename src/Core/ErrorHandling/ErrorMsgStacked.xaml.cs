@@ -42,10 +42,10 @@ namespace melleVan.Core.ErrorHandling {
         }
 
         /// <summary>
-        /// after the window has been initalized, select the first message in the list
+        /// once the window shows its messages, select the first message in the list
         /// </summary>
-        protected override void OnInitialized(EventArgs e) {
-            base.OnInitialized(e);
+        protected override void OnContentRendered(EventArgs e) {
+            base.OnContentRendered(e);
             m_msgList.SelectedIndex = 0;
             m_msgList_SelectionChanged(null, null);
         }

@@ -169,13 +169,10 @@ namespace melleVan.Core.ErrorHandling
 						int textEnd = m.Groups[ "text" ].Index + text.Length;
 
 						string link = m.Groups[ "link" ].Value;
-						// Index of the opening "[" of the link tag. The length of "[a href='" (9)
-						// is subtracted from the start of the link group. For "Go [a
-						// href='x']y[/a]", the link group starts at 12, so the tag starts at 3.
-						int linkStart = m.Groups[ "link" ].Index - "[a href='".Length;
-						// End of the whole tag, just after "[/a]". For the example above, the text
-						// ends at 16, so the tag ends at 20.
-						int linkEnd = textEnd + "[/a]".Length;
+						// Index of the opening "[" of the link tag and the end of the whole tag,
+						// just after "[/a]". For "Go [a href='x']y[/a]" the tag spans 3 to 20.
+						int linkStart = m.Index;
+						int linkEnd = m.Index + m.Length;
 
 						// Only text before the first link is taken here. Text between two links
 						// becomes the afterText of the earlier link.
@@ -189,7 +186,7 @@ namespace melleVan.Core.ErrorHandling
 						}
 						else
 						{
-							int next_linkStart = matches[ i + 1 ].Groups[ "link" ].Index - "[a href='".Length;
+							int next_linkStart = matches[ i + 1 ].Index;
 							afterText = info.Substring( linkEnd, next_linkStart - linkEnd );
 						}
 
@@ -451,7 +448,7 @@ namespace melleVan.Core.ErrorHandling
 		private void btnCancel_Click( object sender, RoutedEventArgs e )
 		{
 			ButtonResult = IDCANCEL;
-			SetDialogResult( null );
+			SetDialogResult( false );
 		}
 
 		private void btnRetry_Click( object sender, System.Windows.RoutedEventArgs e )
@@ -533,11 +530,11 @@ namespace melleVan.Core.ErrorHandling
 				{
 					melleVan.Native.User32.EnableMenuItem( hMenu, SC.CLOSE, MF.GRAYED );
 				}
-				else if ( msg == WM_CLOSE )
-				{
-					//Do nothing!
-					handled = true;
-				}
+			}
+			else if ( msg == WM_CLOSE )
+			{
+				//Do nothing!
+				handled = true;
 			}
 			return IntPtr.Zero; 
 		}
