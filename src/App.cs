@@ -17,6 +17,9 @@ using melleVan.Controls;
 using melleVan.Core;
 using melleVan.Core.ErrorHandling;
 
+// The default styles of the client's own controls are in Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace melleVan
 {
     public partial class App : Application

@@ -37,7 +37,7 @@ namespace melleVan.CC_Wizard
             // create netmask dropdown list
             for (int i = 1; i < 33; i++)
             {
-                var nw = new IPNetwork(0, (byte)i);
+                var nw = new IPNetwork(IPAddress.Any, (byte)i);
                 comboNetmask.Items.Add(string.Format("{0}-Bit / {1}", i, nw.Netmask));
                 comboCCNetmask.Items.Add(string.Format("{0}-Bit / {1}", i, nw.Netmask));
             }
@@ -299,7 +299,7 @@ namespace melleVan.CC_Wizard
             master.NetworkSettings.Clear();
             master.NetworkSettings.Add("hostname", tbBoxName.Text);
             master.NetworkSettings.Add("management_ip", tbManIp.Text);
-            master.NetworkSettings.Add("netmask", (string)comboNetmask.SelectedValue);
+            master.NetworkSettings.Add("netmask", (31 - comboNetmask.SelectedIndex).ToString());
             master.NetworkSettings.Add("controlcenter_ip", tbCCIp.Text);
             master.NetworkSettings.Add("default_gateway", tbDefGateway.Text);
             if (tbACL.Text != string.Empty)
@@ -309,7 +309,7 @@ namespace melleVan.CC_Wizard
             if (comboCCInterface.Visibility == Visibility.Visible)
             {
                 master.NetworkSettings.Add("ccip_device", (string)comboCCInterface.SelectedValue);
-                master.NetworkSettings.Add("ccip_netmask", (string)comboCCNetmask.SelectedValue);
+                master.NetworkSettings.Add("ccip_netmask", (31 - comboCCNetmask.SelectedIndex).ToString());
             }
         }
 

@@ -76,7 +76,7 @@ namespace melleVan.Wizzard
             // label.
             for (int i = 1; i < 33; i++)
             {
-                IPNetwork n = new IPNetwork(0, (byte)i);
+                IPNetwork n = new IPNetwork(IPAddress.Any, (byte)i);
                 cbNetmask.Items.Add(string.Format("{0}-Bit / {1}", i, n.Netmask));
             }
             // First-time selection of the placeholders is left to Enter.
@@ -232,9 +232,9 @@ namespace melleVan.Wizzard
                 ebGW.ErrorText = "";
                 ebGW.Visibility = Visibility.Hidden;
             }
-            // Reports the last accepted address and password on every run, whether or not the
-            // address section is on.
-            TheWizard.SetReconnectIP(m_ip, m_password);
+            // Reports the accepted password on every run, and the address only while the address
+            // section is on.
+            TheWizard.SetReconnectIP(m_changeIP ? m_ip : null, m_password);
             // The non-short-circuit & always evaluates base.Verify() as well.
             return base.Verify() & ret;
         }
@@ -388,8 +388,8 @@ namespace melleVan.Wizzard
 
                     ebGW.Visibility = Visibility.Hidden;
                     ebGW.ErrorText = "";                
-                    TheWizard.SetData<string>("defaultGW", m_defaultGW);
                     m_defaultGW = ipAddr;
+                    TheWizard.SetData<string>("defaultGW", m_defaultGW);
                 }
                 else
                 {

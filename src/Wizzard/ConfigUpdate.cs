@@ -68,6 +68,9 @@ namespace melleVan.Wizzard
 
         public override void Init()
         {
+            // avoid subscribing twice when the page is entered again.
+            if (Initialized)
+                return;
             this.prgCircle.Visibility = System.Windows.Visibility.Visible;
             TheWizard.ConfigSubmitted += WizardMaster_ConfigSubmitted;
             TheWizard.WizardStatusChange += WizardMaster_WizardStatusChange;

@@ -93,7 +93,7 @@ namespace melleVan.Wizzard
                 msg += "Unless no custom certificate is installed on affected web browsers, users will receive certificate warning messages ";
                 msg += "when accessing URLs beginning with https://.\nContinue to create a custom certificate that can be deployed to any affected web browser.\n";
 
-                int ret = ErrorMsgStd.Show("Create self signed certificate", "Do you want to create a self signed certificate?", msg, string.Empty, ErrorMsgStd.StdErrorIcon.Question, ErrorMsgStd.StdErrorButtons.YesNo);
+                int ret = ErrorMsgStd.Show("Create self signed certificate", "Do you want to create a self signed certificate?", msg, string.Empty, ErrorMsgStd.MB_ICONQUESTION | ErrorMsgStd.MB_YESNO);
                 // 7 is the Win32 IDNO result, so only an explicit No keeps the existing
                 // certificate.
                 if (ret == 7)
@@ -114,9 +114,10 @@ namespace melleVan.Wizzard
 
             m_keyStr = sbKey.ToString();
             m_certStr = sbCert.ToString();
-            // The labels take the subject and email buffers, not the key and certificate text.
-            lblSKey.Content = sbSubject.ToString();
-            lblSCert.Content = sbEmail.ToString();
+            // The labels show the hashes of the key and of the certificate, which the native call
+            // writes into the third and fourth buffers.
+            lblSKey.Content = sbEmail.ToString();
+            lblSCert.Content = sbSubject.ToString();
         }
         #endregion
 

@@ -63,9 +63,7 @@ namespace melleVan.Wizzard
 
             if (step != null)
             {
-                // Removes straight from the collection, so unlike RemoveStep the wizard window is
-                // not told to update.
-                WizardParent.Steps.Remove(step);
+                WizardParent.RemoveStep(step);
             }
         }
     }

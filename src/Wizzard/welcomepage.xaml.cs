@@ -122,8 +122,7 @@ namespace melleVan.Wizzard
             WizardStep step = WizardParent.FindStep(SliceWizardPage);
             if (step != null)
             {
-                // Removes straight from the collection, so the wizard window is not updated here.
-                WizardParent.Steps.Remove(step);
+                WizardParent.RemoveStep(step);
             }
         }
 

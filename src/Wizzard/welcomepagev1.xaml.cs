@@ -113,7 +113,7 @@ namespace melleVan.Wizzard
             WizardStep step = WizardParent.FindStep(SliceWizardPage);
             if (step != null)
             {
-                WizardParent.Steps.Remove(step);
+                WizardParent.RemoveStep(step);
             }
         }
 
@@ -145,7 +145,7 @@ namespace melleVan.Wizzard
             WizardStep step = WizardParent.FindStep(WlanSettings);
             if (step != null)
             {
-                WizardParent.Steps.Remove(step);
+                WizardParent.RemoveStep(step);
             }
         }
 
