@@ -25,6 +25,8 @@ namespace melleVan
     public partial class App : Application
     {
         private readonly DateTime m_startTime = DateTime.Now;
+        private readonly System.Collections.Generic.Dictionary<int, LoginWindow> m_loginWindows = new System.Collections.Generic.Dictionary<int, LoginWindow>();
+        private int m_lastLoginWindow;
         private CustomPictureProperties m_loginBgr;
         private CustomPictureProperties m_mainBgr;
 
@@ -56,6 +58,10 @@ namespace melleVan
         {
             Instance = this;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
+            // Texts and sizes the login controls look up by key.
+            Resources.Add("loginString", "Log In");
+            Resources.Add("displayWidth", 200.0);
+            Resources.Add("displayHeight", 32.0);
             DispatcherUnhandledException += App_DispatcherUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         }
@@ -141,6 +147,42 @@ namespace melleVan
         }
 
         /// <summary>
+        /// Opens an empty login in a new tab.
+        /// </summary>
+        public void OnMenuLogin()
+        {
+            MainFrameWnd.OpenLoginTab(new LoginTab());
+        }
+
+        /// <summary>
+        /// Opens a login to server in a new tab.
+        /// </summary>
+        public void ShowLogin(SessionMode mode, string server)
+        {
+            MainFrameWnd.OpenLoginTab(new LoginTab(mode, server));
+        }
+
+        /// <summary>
+        /// Shows a login window and returns the number to find it by.
+        /// </summary>
+        public int createLoginDialog()
+        {
+            LoginWindow login = new LoginWindow();
+            login.Owner = MainFrameWnd;
+            int id = ++m_lastLoginWindow;
+            m_loginWindows[id] = login;
+            login.Closed += delegate { m_loginWindows.Remove(id); };
+            login.Show();
+            return id;
+        }
+
+        public LoginWindow GetLoginWindow(int id)
+        {
+            LoginWindow login;
+            return m_loginWindows.TryGetValue(id, out login) ? login : null;
+        }
+
+        /// <summary>
         /// The window on top of the client, to own dialogs: the active one, else the main window.
         /// </summary>
         public Window GetTopWindow()
@@ -207,6 +249,7 @@ namespace melleVan
             if (m_mainBgr != null)
                 m_mainBgr.SetBgr(MainFrameWnd);
 
+            m_createNativeModuleCallback = OnCreateNativeModule;
             m_sessionNativeStatusCallback = OnSessionNativeStatus;
             m_moduleCreatedCallback = OnModuleCreated;
             m_moduleConnectCompleteCallback = OnModuleConnectComplete;
@@ -231,6 +274,7 @@ namespace melleVan
 
             MainFrameWnd.Show();
             norraTec.attachMainWindow(new WindowInteropHelper(MainFrameWnd).Handle);
+            OnMenuLogin();
         }
 
         protected override void OnExit(ExitEventArgs e)
@@ -257,6 +301,35 @@ namespace melleVan
         private SessionFrame FindFrame(int sessionId)
         {
             return MainFrameWnd.FindSessionFrame(sessionId);
+        }
+
+        /// <summary>
+        /// Native code asks for a module of a unit: the open session of that user on that unit
+        /// shows it, otherwise a new login opens a session tab for it. Answers the module's
+        /// window, or zero.
+        /// </summary>
+        private IntPtr OnCreateNativeModule(SessionNativeCallbackData data)
+        {
+            IntPtr result = IntPtr.Zero;
+            OnUIThread(() =>
+            {
+                SessionFrame frame = MainFrameWnd.findSession(data.Server, data.User, true);
+                if (frame == null)
+                {
+                    SessionMode mode = data.isCC != 0 ? SessionMode.CC : SessionMode.Box;
+                    LoginTab login = new LoginTab(mode, data.Server, data.User);
+                    ConnectParams param = new ConnectParams(data.Server, data.User, data.Password, mode, login);
+                    param.SessionFWDID = data.SessionFWDID ?? "";
+                    param.AsgForward = data.isASGForward;
+                    ISessionCommunication com = login.connectProc(param);
+                    login.Dispose();
+                    if (com == null) return;
+                    MainFrameWnd.addSession(mode, com, data.desiredModul);
+                    frame = MainFrameWnd.ActiveSession;
+                }
+                result = frame.setActiveModule(data.desiredModul);
+            });
+            return result;
         }
 
         private void OnModuleCreated(int sessionId, uint moduleId, IntPtr moduleMainWnd)

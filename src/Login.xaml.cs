@@ -388,10 +388,10 @@ namespace melleVan
 						LoginTriggeredAt = 0;
 					}
 				}
-				else if( e.Result != null && e.Result is ErrorHandling.LoginError )
+				else if( e.Result != null && e.Result is Core.ErrorHandling.LoginError )
 				{
-					ErrorHandling.LoginError err = e.Result as ErrorHandling.LoginError;
-					ErrorHandling.ErrorMsgStd.Show( err, m_AddressCombo.Text );
+					Core.ErrorHandling.LoginError err = e.Result as Core.ErrorHandling.LoginError;
+					Core.ErrorHandling.ErrorMsgStd.Show( err, m_AddressCombo.Text );
 
 					this.setFocusToDefControl();
 				}
@@ -499,7 +499,7 @@ namespace melleVan
 			catch( Exception ex )
 			{
 				this.Close();
-				ErrorHandling.ErrorMsgStd.Show(
+				Core.ErrorHandling.ErrorMsgStd.Show(
 					"Log In Process failed",
 					"An error occurred while connecting.",
 					ex.Message,
@@ -559,14 +559,14 @@ namespace melleVan
 			ISessionCommunication comObj = null;
 			ConnectParams param = (ConnectParams) e.Argument;
 			SessionMode mode = param.Mode;
-			LoginWindow wnd = param.OwnerInstance;
+			LoginWindow wnd = (LoginWindow)param.OwnerInstance;
 
 			// Resolve host name if necessary
 			string resolvedAddr = "";
 			string dnsErrStr = "";
 			if( !ResolveAddr( param.Server, ref resolvedAddr, ref dnsErrStr ) )
 			{
-				e.Result = new ErrorHandling.LoginError(
+				e.Result = new Core.ErrorHandling.LoginError(
 					String.Format( "Could not resolve Hostname: \"{0}\"", param.Server ),
 					dnsErrStr
 				);
@@ -578,7 +578,7 @@ namespace melleVan
 				MessageBoxResult result = MessageBox.Show( "You are about to connect to an appliance without SSL encryption. No certificate or license checks are done. Data will be sent in cleartext! Only proceed if you are DEBUGGING!", "Warning: SSL disabled", MessageBoxButton.OKCancel );
 				if( result == MessageBoxResult.Cancel)
 				{
-					e.Result = new ErrorHandling.LoginError();
+					e.Result = new Core.ErrorHandling.LoginError();
 					return;
 				}
 			}
@@ -616,7 +616,7 @@ namespace melleVan
 
 				if( sessionId == -1 && errbuf.Length > 0 )
 				{
-					e.Result = new ErrorHandling.LoginError(
+					e.Result = new Core.ErrorHandling.LoginError(
 						String.Format( "Could not log in at {0}", param.Server ),
 						errbuf.ToString()
 					);
@@ -629,7 +629,7 @@ namespace melleVan
 				}
 				else if( sessionId == -1 )
 				{
-					e.Result = new ErrorHandling.LoginError();
+					e.Result = new Core.ErrorHandling.LoginError();
 					return;
 				}
 
@@ -643,7 +643,7 @@ namespace melleVan
 
 				comObj.Hostname = param.Server;
 				comObj.ServerName = info.UnitName == String.Empty ? info.DeviceIp : info.UnitName;
-				comObj.SessionID = (uint) sessionId;
+				comObj.SessionID = sessionId;
 				comObj.ServerIP = resolvedAddr;
 				comObj.ResolvedServerIP = resolvedAddr;
 				comObj.LoginName = param.User;
@@ -694,11 +694,11 @@ namespace melleVan
 				return comObj;
 			}
 
-			if( ev.Result is ErrorHandling.LoginError )
+			if( ev.Result is Core.ErrorHandling.LoginError )
 			{
 				Mouse.OverrideCursor = null;
-				ErrorHandling.LoginError loginErr = ev.Result as ErrorHandling.LoginError;
-				ErrorHandling.ErrorMsgStd.Show(
+				Core.ErrorHandling.LoginError loginErr = ev.Result as Core.ErrorHandling.LoginError;
+				Core.ErrorHandling.ErrorMsgStd.Show(
 					loginErr,
 					param.Server
 				);

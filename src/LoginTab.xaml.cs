@@ -15,9 +15,9 @@ namespace melleVan
 		public Core.SessionMode Mode;
 		public string SessionFWDID;
 		public int AsgForward;
-		public LoginTab OwnerInstance;
+		public object OwnerInstance;
 
-		public ConnectParams(string addr, string user, string pwd, Core.SessionMode mode, LoginTab ownerInstance)
+		public ConnectParams(string addr, string user, string pwd, Core.SessionMode mode, object ownerInstance)
 		{
 			Server = addr;
 			Pwd = pwd;
@@ -219,7 +219,7 @@ namespace melleVan
 
 			ConnectParams param = (ConnectParams)e.Argument;
 			Core.SessionMode Mode = param.Mode;
-			LoginTab parentDlg = param.OwnerInstance;
+			LoginTab parentDlg = (LoginTab)param.OwnerInstance;
 
 			string randomIP = "";
 			string stringResolveIPError = "";
@@ -454,7 +454,7 @@ namespace melleVan
 					if (m_sessionComObj.AvailableServices.Contains("launchccwiz") && m_sessionComObj.LoginName == "root")
 					{
 						melleVan.CC_Wizard.CCWizard cc_wizard = melleVan.CC_Wizard.CCWizard.Show(m_sessionComObj);
-						if (cc_wizard.CompletedSuccessfully) return;
+						if (cc_wizard.CompletedSuccessfully) { m_IsConnecting = false; return; }
 					}
 					else if (App.Instance.MainFrameWnd.IsBoxWizardPending(m_sessionComObj.SessionID) || m_sessionComObj.AvailableServices.Contains("wizard"))
 					{
@@ -470,6 +470,7 @@ namespace melleVan
 
 					OnLoginFinished(m_sessionComObj, Mode);
 					RecentSessions.Instance.AppendSession(sessionInfo);
+					Core.RecentSessionCollection.AppendSession(sessionInfo.Type, sessionInfo.Server, sessionInfo.Desc, sessionInfo.UserName);
 				}
 				Cursor = System.Windows.Input.Cursors.Arrow;
 			}

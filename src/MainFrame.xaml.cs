@@ -21,6 +21,8 @@ namespace melleVan
     {
         public SessionFrame m_activeSession;
         public bool m_allSessionsClosing;
+        private OpenSessions m_sessionSwitcher;
+        private ApplicationMenu m_appMenu;
         private readonly HashSet<int> m_pendingBoxWizards = new HashSet<int>();
 
         public MainFrame()
@@ -64,6 +66,31 @@ namespace melleVan
         public void AddToOpenSessions(SessionInformation info)
         {
             OpenSessions.Add(info);
+        }
+
+        /// <summary>
+        /// Shows the login in a new tab; once it has logged in, its session takes the tab over.
+        /// </summary>
+        public void OpenLoginTab(LoginTab login)
+        {
+            TabItem tab = new TabItem();
+            tab.Header = login.Title;
+            tab.Content = login;
+            login.ParentTabItem = tab;
+            login.LoginFinishedHandles += OnLoginFinished;
+            m_tabControl.Items.Add(tab);
+            m_tabControl.SelectedItem = tab;
+        }
+
+        private void OnLoginFinished(LoginTab sender, ISessionCommunication com, SessionMode mode)
+        {
+            TabItem tab = sender.ParentTabItem;
+            SessionFrame frame = new SessionFrame(com, tab);
+            tab.Header = frame.Title;
+            tab.Content = frame;
+            sender.Dispose();
+            m_activeSession = ActiveSession;
+            frame.ActivateDesiredModel(0);
         }
 
         /// <summary>
@@ -178,6 +205,17 @@ namespace melleVan
                 e.Handled = true;
                 return;
             }
+            if (e.Key == Key.Tab && (Keyboard.Modifiers & ModifierKeys.Control) != 0)
+            {
+                if (m_sessionSwitcher == null)
+                    m_sessionSwitcher = new OpenSessions();
+                TabItem next;
+                m_tabControl.SwitchTab((Keyboard.Modifiers & ModifierKeys.Shift) != 0 ? -1 : 1, out next);
+                m_tabControl.MakeTabVisible(next);
+                m_sessionSwitcher.toggle(true);
+                e.Handled = true;
+                return;
+            }
             SessionFrame frame = ActiveSession;
             if (frame == null || Keyboard.FocusedElement is TextBox)
                 return;
@@ -230,6 +268,14 @@ namespace melleVan
             {
                 ClosingTabIndex = -1;
             }
+        }
+
+        private void m_btnAppMenu_Click(object sender, RoutedEventArgs e)
+        {
+            Point location = m_btnAppMenu.PointToScreen(new Point(0, m_btnAppMenu.ActualHeight));
+            if (m_appMenu == null)
+                m_appMenu = new ApplicationMenu(location);
+            m_appMenu.toggle(location, !m_appMenu.Opened);
         }
 
         private void CloseTab_Click(object sender, RoutedEventArgs e)

@@ -1,5 +1,5 @@
 /*
- * The entries of the application menu.
+ * The entries of the application menu and of the session switcher's menu.
  */
 using System.Collections.ObjectModel;
 
@@ -10,6 +10,14 @@ namespace melleVan.Core
         public static AppMenuItemCollection createDefault()
         {
             AppMenuItemCollection items = new AppMenuItemCollection();
+            items.Add(new AppMenuItem("New Session", App.Instance.OnMenuLogin, false, ""));
+            return items;
+        }
+
+        public static AppMenuItemCollection createForOpenSessions(OpenSessions switcher)
+        {
+            AppMenuItemCollection items = new AppMenuItemCollection();
+            items.Add(new AppMenuItem("New Session", switcher.OnMenuLogin, false, ""));
             return items;
         }
     }

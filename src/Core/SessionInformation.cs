@@ -37,6 +37,11 @@ namespace melleVan.Core
         public bool Active { get; set; }
         public string UserName { get; set; }
 
+        /// <summary>
+        /// When the session was last logged in to.
+        /// </summary>
+        public System.DateTime LoginTime { get; set; }
+
         public string RegistryString
         {
             get { return Desc.Length == 0 ? Server : Server + " " + Desc; }

@@ -148,6 +148,7 @@ namespace melleVan.Login
         private void OnVisibilityToggle(object sender, RoutedEventArgs e)
         {
             EntriesVisible = !EntriesVisible;
+            UpdateEntryVisibility();
         }
 
 

@@ -227,6 +227,33 @@ namespace melleVan.Login
 
 
 
+        /// <summary>
+        /// A double click on the text edits the description in place.
+        /// </summary>
+        private void OnEntry_Rename(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount != 2) return;
+            m_textboxNameEdit.Text = Description;
+            m_textboxNameEdit.Visibility = Visibility.Visible;
+            m_textboxNameEdit.Focus();
+        }
+
+        private void OnEntry_RenameKey(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+                OnEntry_RenameFinished(sender, e);
+        }
+
+        private void OnEntry_RenameFinished(object sender, RoutedEventArgs e)
+        {
+            if (m_textboxNameEdit.Visibility != Visibility.Visible) return;
+            m_textboxNameEdit.Visibility = Visibility.Collapsed;
+            SessionInfo.Desc = m_textboxNameEdit.Text.Trim();
+            SetDisplayText();
+            if (OnRenameFinished != null)
+                OnRenameFinished(this, new RoutedEventArgs());
+        }
+
         private void OnEntrySelected(object sender, RoutedEventArgs e)
         {
             if (OnEntrySelection != null)

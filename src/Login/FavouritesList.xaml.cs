@@ -10,7 +10,7 @@ namespace melleVan.Login
         /// <summary>
         /// reference to the parent login UI element
         /// </summary>
-        public LoginTab ParentLogin { get; set; }
+        public melleVan.LoginTab ParentLogin { get; set; }
 
         private int m_itemCount;
         private int m_favCount;
@@ -59,9 +59,9 @@ namespace melleVan.Login
             {
                 ParentLogin = null;
 
-                // True when the stored setting is 0, which is also the default when the setting is
-                // absent.
-                SwapTitles = AppSettings.read("Settings", "swapTitles", 0) == 0;
+                // True only when the stored setting is not 0; the default 0 shows the description
+                // first, as the session tabs show the name first.
+                SwapTitles = AppSettings.read("Settings", "swapTitles", 0) != 0;
 
                 LoadRecentListEntries();
 

@@ -13,6 +13,8 @@ namespace melleVan.Login
     /// Carries the form values as they were when Login was pressed, with the address already
     /// trimmed.
     /// </summary>
+    public delegate void LoginButtonPressedHandler(object sender, LoginEventArgs args);
+
     public class LoginEventArgs : EventArgs
     {
         public string IPAddress;

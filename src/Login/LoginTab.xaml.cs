@@ -6,8 +6,6 @@ using melleVan.Core;
 
 namespace melleVan.Login
 {
-    public delegate void LoginButtonPressedHandler(object sender, LoginEventArgs args);
-
     /// <summary>
     /// Interaktionslogik für LoginTab.xaml
     /// </summary>

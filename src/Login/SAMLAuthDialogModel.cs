@@ -31,14 +31,16 @@ namespace melleVan.Login
                 string[] data = content.Split('&');
                 foreach (string param in data)
                 {
-                    string[] param2 = param.Split('=');
+                    // Split at the first '=' only, so the base64 padding stays in the value, and
+                    // decode the form encoding.
+                    string[] param2 = param.Split(new[] { '=' }, 2);
                     if (param2[0].ToUpper().Equals("SAMLRESPONSE"))
                     {
-                        this.SAMLResponse = param2[1];
+                        this.SAMLResponse = Uri.UnescapeDataString(param2[1].Replace('+', ' '));
                     }
                     else if (param2[0].ToUpper().Equals("RELAYSTATE"))
                     {
-                        this.SAMLRelayState = param2[1];
+                        this.SAMLRelayState = Uri.UnescapeDataString(param2[1].Replace('+', ' '));
                     }
                 }
             }
