@@ -46,6 +46,7 @@ namespace melleVan
         private MessageBoxCallback m_messageBoxCallback;
         private CreateWpfControlCallback m_createWpfControlCallback;
         private DestroyWPFControlCallback m_destroyWpfControlCallback;
+        private readonly Marshalling.WpfControlFactory m_wpfControlFactory = new Marshalling.WpfControlFactory();
 
         [STAThread]
         public static void Main()
@@ -261,6 +262,8 @@ namespace melleVan
             m_decodeHtmlCallback = OnDecodeHtml;
             m_notifySessionEventCallback = OnNotifySessionEvent;
             m_messageBoxCallback = OnMessageBox;
+            m_createWpfControlCallback = m_wpfControlFactory.CreateControl;
+            m_destroyWpfControlCallback = m_wpfControlFactory.DestroyControl;
             if (norraTec.initializeNative(true, m_createNativeModuleCallback, m_sessionNativeStatusCallback, m_moduleCreatedCallback,
                     m_moduleConnectCompleteCallback, m_applicationClosedCallback, m_setFocusToFirstCtrlCallback, m_dumpHandleCallback,
                     m_setFocusDefaultCallback, m_encodeHtmlCallback, m_decodeHtmlCallback, m_notifySessionEventCallback,

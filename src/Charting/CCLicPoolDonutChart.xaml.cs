@@ -8,12 +8,10 @@ namespace melleVan.Charting
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using SciChart.Charting.Visuals;
-    using SciChart.Charting.Visuals.Annotations;
     using SciChart.Charting.Visuals.Axes;
     using SciChart.Data.Model;
-    using SciChart.Charting.Autoscaling;
 
-    using melleVan.Themes.CI;
+    using static melleVan.Themes.CI;
 
     public partial class CCLicPoolDonutChart : UserControl
     {
@@ -340,7 +338,7 @@ namespace melleVan.Charting
             }
             else
             {
-                DynamicGrid.Children.RemoveRange(2, 1);
+                DynamicGrid.Children.Remove(m_surface);
             }
             m_circles.Clear();
 

@@ -57,7 +57,7 @@ namespace melleVan.Charting
         private void OnSaveChartZoomLevel(object sender, string zoomLevel)
         {
             // The host window handle identifies which chart is the sender.
-            Callbacks.SaveChartZoomLevel(Accessors.HWnd, zoomLevel);
+            Callbacks.SaveChartZoomLevel?.Invoke(Accessors.HWnd, zoomLevel);
         }
 
         /// <summary>

@@ -56,10 +56,10 @@ namespace melleVan.Charting
             DataSetReader dr = new(data, sizeof(Int32) * 3, size);
             string[] location = dr.ReadString();
             string[] tunnel = dr.ReadString();
-            int[] state = dr.ReadInt();
+            int[] states = dr.ReadInt();
 
             for (int i = 0; i < tunnel.Length; i++)
-                dataset[(Tunnelstate)(state[i]-1)].Add(new(location[i], tunnel[i]));
+                dataset[(Tunnelstate)(states[i]-1)].Add(new(location[i], tunnel[i]));
 
             Control.AddDataSets(dataset);
 
@@ -68,7 +68,7 @@ namespace melleVan.Charting
         private void OnTunnelSelected(object sender, string tunnelName)
         {
             // The selected tunnel name goes to the host together with this window handle.
-            Callbacks.TunnelSelected(Accessors.HWnd, tunnelName);
+            Callbacks.TunnelSelected?.Invoke(Accessors.HWnd, tunnelName);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace melleVan.Charting
         /// </summary>
         class BarColorProvider : IFillPaletteProvider, IStrokePaletteProvider
         {
-            private int m_colorCount = 1;
+            private int m_colorCount = 0;
             private Brush[] m_brushes;
 
             public int ColorCount {
@@ -129,10 +129,10 @@ namespace melleVan.Charting
             var dataSeries = new XyDataSeries<int, double>();
             for (int pos = 0; pos < numEntries; pos++)
             {
-                // Values are read in reverse while names stay in order: with 3 entries, bar 0
-                // shows values[2] under names[0].
+                // Bars run in reverse record order, each value under its own name: with 3
+                // entries, bar 0 shows values[2] under names[2].
                 dataSeries.Append(pos, values[numEntries - 1 - pos]);
-                labelProvider.AddPair(pos, names[pos]);
+                labelProvider.AddPair(pos, names[numEntries - 1 - pos]);
             }
 
             // Setting the count rebuilds the brushes, so it must happen before the new data is

@@ -3,7 +3,6 @@ using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Visuals;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.RenderableSeries;
-using SciChart.Core.Framework;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -32,8 +31,6 @@ namespace melleVan.Charting
         public SDWanTimelineChart()
         {
             InitializeComponent();
-
-            CreateDummyData();
         }
 
 
@@ -63,10 +60,11 @@ namespace melleVan.Charting
 
         /// <summary>
         /// Frames must be ordered by start time; an earlier later frame would give a negative
-        /// length. Each call adds series and never removes the existing ones.
+        /// length. Each call replaces the periods shown before.
         /// </summary>
         public void AddDataSets(TimeSegment[] frames, DateTimeOffset endTime)
         {
+            m_surface.RenderableSeries.Clear();
             for (int i = 0; i < frames.Length; i++)
             {
                 var currentTime = frames[i].start.ToUnixTimeSeconds();

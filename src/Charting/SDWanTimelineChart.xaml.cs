@@ -52,6 +52,12 @@ namespace melleVan.Charting
 
             long[] dsTimestamps = dr.ReadLong();
             int[] states = dr.ReadInt();
+
+            // States arrive 1-based, as in the health chart.
+            var frames = new SDWanTimelineChart.TimeSegment[dsTimestamps.Length];
+            for (int i = 0; i < frames.Length; i++)
+                frames[i] = new SDWanTimelineChart.TimeSegment { start = DateTimeOffset.FromUnixTimeSeconds(dsTimestamps[i]), state = (Tunnelstate)(states[i] - 1) };
+            Control.AddDataSets(frames, DateTimeOffset.FromUnixTimeSeconds(end));
         }
     }
 }

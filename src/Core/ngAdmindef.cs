@@ -101,19 +101,20 @@ namespace melleVan.Marshalling
     /// <summary>
     /// Enumeration der einzelnen GraphTypen
     /// </summary>
-    internal enum ChartType
+    internal enum WpfControlID
     {
         /// <summary>
-        /// Members take implicit values from 0 in declaration order, so LineChart is 0 and
-        /// FastMountainRenderableSeries is 6; inserting a member shifts every later value wherever
-        /// they are exchanged as integers.
+        /// Members take implicit values from 0 in declaration order, so SciLineChart is 0 and
+        /// SciFastMountainRenderableSeries is 6; inserting a member shifts every later value wherever
+        /// they are exchanged as integers. The HTML viewer takes the next value, 7.
         /// </summary>
-        LineChart,
-        PieChart,
-        BarChart,
-        HeatmapChart,
-        TransportUpDown,
-        DonutChartPoolLic,
-        FastMountainRenderableSeries
+        SciLineChart,
+        SciPieChart,
+        SciBarChart,
+        SciHeatmapChart,
+        SciTransportUpDown,
+        SciDonutChartPoolLic,
+        SciFastMountainRenderableSeries,
+        htmlHTMLControl
     }
 }

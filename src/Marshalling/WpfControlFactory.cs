@@ -26,6 +26,9 @@ namespace melleVan.Marshalling
 
                 switch ((WpfControlID) chartType)
                 {
+                    case WpfControlID.SciLineChart:
+                        chart = new TransportStatusChartWrapper();
+                        break;
                     case WpfControlID.SciPieChart:
                         chart = new SDWanHealthStateChartWrapper();
                         break;

@@ -55,7 +55,7 @@ namespace melleVan.Charting.Wrapper
         {
             // The host receives this wrapper's window handle as the sender, not the managed sender
             // object.
-            Callbacks.EditConfigUserComment(Accessors.HWnd, entry);
+            Callbacks.EditConfigUserComment?.Invoke(Accessors.HWnd, entry);
         }
 
         private void SetContent(string htmlContent)
