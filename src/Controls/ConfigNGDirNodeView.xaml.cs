@@ -237,6 +237,7 @@ namespace melleVan.Controls {
             if (dir == null) return;
             if (m_entries == null) m_entries = new ConfigNGDirectoryEntries();
             else if (clear) m_entries.Clear();
+            if (clear) this.m_actionPanel.Children.Clear();
 
             if (dir.hasAttribute("level")) {
                 int level = System.Convert.ToInt32(dir.getAttribute("level"));

@@ -207,7 +207,6 @@ namespace melleVan.Controls
 			else
 			{
 				clickable.IsEnabled = true;
-				clickable.CanClick = true;
 			}
 
 

@@ -107,7 +107,9 @@ namespace melleVan.Controls
 			node.Margin = new Thickness(10, 5, 0, 5);
 			node.HorizontalAlignment = HorizontalAlignment.Left;
 			m_contentPanel.Children.Add (node);
-			m_groups.Add (node.FullKey, node);
+			// Groups made for a single element have no key and are not looked up.
+			if (node.FullKey != null)
+				m_groups.Add (node.FullKey, node);
 			DockPanel.SetDock (node, Dock.Top);
 		}
 

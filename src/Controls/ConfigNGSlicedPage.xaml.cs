@@ -30,6 +30,7 @@ namespace melleVan.Controls
 			m_title = title;
 			m_path = path;
 			m_event = evt;
+			m_navigationLinks = menu;
 		}
 
 		private string m_path = string.Empty;

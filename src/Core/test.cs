@@ -119,6 +119,9 @@ namespace melleVan.Core
         [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void detachMainWindow();
 
+        [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
+        public static extern void SetSlicedPageCanceled(IntPtr evt);
+
         [DllImport("ngadmin.dll", EntryPoint = "setPassword", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SetPassword(int sessionId, string pwd);
 

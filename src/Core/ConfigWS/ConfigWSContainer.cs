@@ -90,6 +90,14 @@ namespace melleVan.Core.ConfigWS
                     return (((ConfigWSContainer)entry).GetEntry(0)) as ConfigWSNode;
                 }
             }
+
+            // otherwise the first node
+            for (int i = 0; i < this.EntriesCount; i++)
+            {
+                ConfigWSEntry entry = this.GetEntry(i);
+                if (entry.Type == ConfigWSEntry.ConfigWSEntryType.NODE)
+                    return entry as ConfigWSNode;
+            }
             return null;
         }
 

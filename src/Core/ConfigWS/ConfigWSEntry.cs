@@ -190,7 +190,7 @@ namespace melleVan.Core.ConfigWS
         /// </summary>
         public void setToNewRef(IntPtr objRef)
         {
-            if (m_destroyFlag && m_nativeObjRef != null) xDestruct(m_nativeObjRef);
+            if (m_destroyFlag && m_nativeObjRef != IntPtr.Zero) xDestruct(m_nativeObjRef);
             m_nativeObjRef = objRef;
             m_destroyFlag = false;
 
@@ -283,7 +283,7 @@ namespace melleVan.Core.ConfigWS
         /// </summary>
         ~ConfigWSEntry()
         {
-            if (m_destroyFlag && m_nativeObjRef != null) xDestruct(m_nativeObjRef);
+            if (m_destroyFlag && m_nativeObjRef != IntPtr.Zero) xDestruct(m_nativeObjRef);
         }
 
         #endregion

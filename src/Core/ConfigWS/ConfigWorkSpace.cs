@@ -27,6 +27,7 @@ namespace melleVan.Core.ConfigWS
         private static extern int CWS_SetWorkspaceCallbacks(IntPtr objRef, ConfigWSRefreshAllCallback refreshAllCallback,
                                                                            ConfigWSRefreshCallback refreshCallback,
                                                                            ConfigWSEditCallback editCallback,
+                                                                           ConfigWSNavigateCallback navCallback,
                                                                            ConfigWSNavigateToSlicedConfPage sliceCallback,
                                                                            ConfigWSActionStateCallback actionCallback);
         
@@ -90,6 +91,7 @@ namespace melleVan.Core.ConfigWS
             CWS_SetWorkspaceCallbacks(wksp.m_nativeObjRef, wksp.m_refreshAllCallback,
                                                                       wksp.m_refreshCallback,
                                                                       wksp.m_editCallback,
+                                                                      wksp.m_navCallback,
                                                                       wksp.m_navSlicedCallback,
                                                                       wksp.m_actionCallback);
 
@@ -289,6 +291,7 @@ namespace melleVan.Core.ConfigWS
                         break;
                     case ConfigWSEntry.ConfigWSEntryType.GROUP:
                     case ConfigWSEntry.ConfigWSEntryType.SECTION:
+                    case ConfigWSEntry.ConfigWSEntryType.DIRNODE:
                         retEntry = this.find(entry as ConfigWSContainer, key);
                         if (retEntry != null)
                             return retEntry;
@@ -328,6 +331,7 @@ namespace melleVan.Core.ConfigWS
                         break;
                     case ConfigWSEntry.ConfigWSEntryType.GROUP:
                     case ConfigWSEntry.ConfigWSEntryType.SECTION:
+                    case ConfigWSEntry.ConfigWSEntryType.DIRNODE:
                         retEntry = this.findNode(entry as ConfigWSContainer, key);
                         if (retEntry != null)
                             return retEntry;
