@@ -168,6 +168,12 @@ namespace IxbeZa
                 delegate
                 {
                     m_ssh.FilesToSend.Clear();
+                    if (e.Error == null) return;
+                    m_ssh.m_ProgressBorder.Visibility = Visibility.Hidden;
+                    m_ssh.m_PopupSCPPicture.Source = new BitmapImage(new Uri("pack://application:,,,/ngadminX;component/Images/delete64.png"));
+                    m_ssh.m_PopupSCPMessage.Text = e.Error.Message;
+                    m_ssh.m_PopupSCP.IsOpen = true;
+                    m_ssh.SSHModule.m_SendFile.Enabled = true;
                 }
              ));
             
@@ -193,7 +199,7 @@ namespace IxbeZa
             m_AbortSCP = false;
             m_SCPConnection = null;
              
-            IPAddress ip = IPAddress.Parse(this._hostname);
+            IPAddress ip = Dns.GetHostAddresses(this._hostname)[0];
             string destDir = m_currentDir;
 
             string Message = "";
@@ -227,11 +233,10 @@ namespace IxbeZa
                 param.Encoding = EncodingProfile;
                 param.KeyCheck = new Granados.HostKeyCheckCallback(KeyCheck);
                 param.AuthenticationType = Granados.AuthenticationType.Password;
-                if(param.Password == "")
+                if(_authType == AuthType.PublicKey)
                 {
                     param.AuthenticationType = Granados.AuthenticationType.PublicKey;
-                    if (m_ssh.m_sessionComm.Certificate.Length != 0) param.IdentityCert = m_ssh.m_sessionComm.Certificate;
-                    else param.IdentityCert = _username;
+                    param.IdentityCert = _identityCert;
                 }
                 if(TerminalPane.ConnectionTag != null && TerminalPane.Connection is Poderosa.Communication.SSHTerminalConnection
                     && ((Poderosa.Communication.SSHTerminalConnection)TerminalPane.ConnectionTag.Connection).Connection is Granados.SSH2.SSH2Connection)
@@ -271,7 +276,9 @@ namespace IxbeZa
 
                     try
                     {
-                        if (m_AbortSCP == true) return;
+                        if (m_AbortSCP == true) break;
+                        // A fresh parameter per file; a failed one is kept to report the batch.
+                        if (scp_param.Success) scp_param = new Granados.ScpParameter();
 
                         scp_param.Direction = Granados.SCPCopyDirection.LocalToRemote;
                         scp_param.RemoteFilename = Path.GetFileName(f);
@@ -286,11 +293,10 @@ namespace IxbeZa
                         param.Protocol = Granados.SSHProtocol.SSH2;
                         param.UserName = this._username;
                         param.Password = this._password;
-                        if (param.Password == "")
+                        if (_authType == AuthType.PublicKey)
                         {
                             param.AuthenticationType = Granados.AuthenticationType.PublicKey;
-                            if (m_ssh.m_sessionComm.Certificate.Length != 0) param.IdentityCert = m_ssh.m_sessionComm.Certificate;
-                            else param.IdentityCert = _username;
+                            param.IdentityCert = _identityCert;
                             if(TerminalPane.ConnectionTag != null && TerminalPane.Connection is Poderosa.Communication.SSHTerminalConnection
                                 && ((Poderosa.Communication.SSHTerminalConnection)TerminalPane.ConnectionTag.Connection).Connection is Granados.SSH2.SSH2Connection)
                                     param.CaldanorPublicKey = ((Granados.SSH2.SSH2Connection)((Poderosa.Communication.SSHTerminalConnection)TerminalPane.ConnectionTag.Connection).Connection).CaldanorPublicKey;
@@ -367,6 +373,8 @@ namespace IxbeZa
         }
         public void StopSending()
         {
+            if (m_SCPConnection != null) m_SCPConnection.AbortOperation();
+            m_AbortSCP = true;
             m_SCPConnection = null;
             m_Worker.CancelAsync();
             m_ssh.SSHModule.m_SendFile.Enabled = true;
