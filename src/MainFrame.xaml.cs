@@ -30,6 +30,23 @@ namespace melleVan
             InitializeComponent();
             OpenSessions = new OpenSessionsCollection();
             ClosingTabIndex = -1;
+            Loaded += (sender, e) => CreateHistoryPane();
+        }
+
+        /// <summary>
+        /// The pane reads the open sessions through App.Instance.MainFrameWnd, so it is made once
+        /// the window is the application's main window.
+        /// </summary>
+        private void CreateHistoryPane()
+        {
+            m_historyScroller.Content = new Controls.HistoryGroupsPane(m_historyScroller, m_historyScroller, m_historySplitter);
+            m_historySplitter.Visibility = m_historyScroller.Visibility;
+        }
+
+        private void m_historyStrip_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            m_historyScroller.Visibility = Visibility.Visible;
+            m_historySplitter.Visibility = Visibility.Visible;
         }
 
         public Controls.ChromeTabControl ChromeTabCtrl

@@ -87,13 +87,12 @@ namespace melleVan.Controls
 
       m_sessions.SourceUpdated += new EventHandler<DataTransferEventArgs>(m_sessions_SourceUpdated);
       m_sessions.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(m_sessions_PreviewMouseLeftButtonDown);
-      m_btnPin.Checked += new RoutedEventHandler(m_btnPin_Checked);
-      m_btnPin.Unchecked += new RoutedEventHandler(m_btnPin_Unchecked);
 
       ContextMenu clearMenu = new ContextMenu();
       clearMenu.Items.Add(buildMenuItem("Clear History", 0));
       clearMenu.Items.Add(buildMenuItem("Clear All Groups", 1));
       clearMenu.PlacementTarget = this;
+      m_clearMenu = clearMenu;
 
       // A stored pinhistory of 1 starts the pane visible and pinned; any other value, including
       // the default 0, starts it collapsed and unpinned.
@@ -122,6 +121,7 @@ namespace melleVan.Controls
 
       this.MouseLeave += new MouseEventHandler(HistoryGroupsPane_MouseLeave);
       this.MouseEnter += new MouseEventHandler(HistoryGroupsPane_MouseEnter);
+      this.LostFocus += new RoutedEventHandler(HistoryGroupsPane_LostFocus);
 
       m_sessions.Loaded += new RoutedEventHandler(m_sessions_Loaded);
       m_sessions.IsVisibleChanged += new DependencyPropertyChangedEventHandler(m_sessions_IsVisibleChanged);
@@ -135,14 +135,14 @@ namespace melleVan.Controls
     }
 
     /// <summary>
-    /// Compares name only with the group at index 0 and opens that group's templated Expander when
-    /// its container exists. m_firstTime is cleared whenever the list has any items, matched or
-    /// not.
+    /// Opens the templated Expander of the group with that name when its container exists.
+    /// m_firstTime is cleared whenever the list has any items, matched or not.
     /// </summary>
     void expandGroup(string name) {
       if (m_sessions.Items.Count > 0) {
-        if (((HistoryGroup)m_sessions.Items[0]).Name == name) {
-          ListBoxItem item = m_sessions.ItemContainerGenerator.ContainerFromIndex(0) as ListBoxItem;
+        int index = m_historyGroups.ToList().FindIndex(g => g.Name == name);
+        if (index >= 0) {
+          ListBoxItem item = m_sessions.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
           if (item == null)
             return;
 
@@ -516,13 +516,7 @@ namespace melleVan.Controls
         }
         if (m_sessions.Items.Count > 0) {
           if (m_firstTime) {
-            HistoryGroup group = m_sessions.Items[0] as HistoryGroup;
-            if (group.Name == "History") {
-              TreeViewItem item = m_sessions.ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem;
-              if (item != null) {
-                item.IsExpanded = true;
-              }
-            }
+            expandGroup("History");
             m_firstTime = false;
           }
         }
