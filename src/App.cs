@@ -89,7 +89,7 @@ namespace melleVan
             get { return ApplicationFolder + "\\ngadmin\\temp"; }
         }
 
-        public static string MapPath
+        public string MapPath
         {
             get { return Path.Combine(AppTempPath, "SvgMaps.xaml"); }
         }

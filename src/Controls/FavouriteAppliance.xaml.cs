@@ -446,7 +446,7 @@ namespace melleVan.Controls
         /// </summary>
         private void launchOpenCC(object sender, RoutedEventArgs e)
         {
-            uint sid = App.Instance.MainFrameWnd.ActiveSession.SessionId;
+            uint sid = (uint)App.Instance.MainFrameWnd.ActiveSession.SessionId;
             try
             {
                 norraTec.LaunchConfigForFavorite(sid, this.Info.Name);
@@ -461,7 +461,7 @@ namespace melleVan.Controls
         /// </summary>
         private void launchAltLogin(object sender, RoutedEventArgs e)
         {
-            uint sid = App.Instance.MainFrameWnd.ActiveSession.SessionId;
+            uint sid = (uint)App.Instance.MainFrameWnd.ActiveSession.SessionId;
                         
             norraTec.AlternativeFavoriteForLogin(sid, this.Info.Ip);
         }
@@ -485,7 +485,7 @@ namespace melleVan.Controls
         private void launchForFav(uint moduleID)
         {
             this.Cursor = Cursors.Wait;
-            uint sid = App.Instance.MainFrameWnd.ActiveSession.SessionId;
+            uint sid = (uint)App.Instance.MainFrameWnd.ActiveSession.SessionId;
             norraTec.LaunchModuleForFavorite(sid, moduleID, this.Info.Ip);
             this.Cursor = Cursors.Arrow;
         }

@@ -221,6 +221,21 @@ namespace melleVan.Core
         FWAudit=0x0100
     };
 
+    /// <summary>
+    /// The modules a geo-map favourite opens through norraTec.LaunchModuleForFavorite, by their box
+    /// module ids.
+    /// </summary>
+    public enum ModuleID : uint
+    {
+        ACCESSOR_Firewall = BoxModules.Firewall,
+        VpnAccessor = BoxModules.VPN,
+        ACCESSOR_SSHClient = BoxModules.SSH,
+        ACCESSOR_NGAdmin = BoxModules.Control,
+        ACCESSOR_Log = BoxModules.Logs,
+        ACCESSOR_Statistics = BoxModules.Statistics,
+        ACCESSOR_Event = BoxModules.Event
+    };
+
     //* binary mask for type of module
     public enum ModuleType : uint { ModuleTypeUndefined = 0x00, ModuleTypeMC = 0x01, ModuleTypeBox = 0x04 };
 

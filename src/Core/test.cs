@@ -122,6 +122,15 @@ namespace melleVan.Core
         [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SetSlicedPageCanceled(IntPtr evt);
 
+        [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        public static extern void LaunchModuleForFavorite(uint sessionID, uint moduleID, string ip);
+
+        [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        public static extern void LaunchConfigForFavorite(uint sessionID, string name);
+
+        [DllImport("ngadmin.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        public static extern void AlternativeFavoriteForLogin(uint sessionID, string ip);
+
         [DllImport("ngadmin.dll", EntryPoint = "setPassword", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SetPassword(int sessionId, string pwd);
 

@@ -31,3 +31,18 @@ namespace melleVan.MiniMap
         }
     }
 }
+
+namespace melleVan.MiniMap
+{
+    /// <summary>
+    /// A named group of boxes on the mini-map and the rectangle it covers.
+    /// </summary>
+    public class BoxGroup
+    {
+        public string Name { get; set; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double W { get; set; }
+        public double H { get; set; }
+    }
+}
