@@ -180,12 +180,15 @@ namespace Poderosa.Terminal
         private int _scrollBack;
         private int _firstShown;
         private int _selectFrom = -1;
+        private Font _font;
+        private Size _cell;
 
         public TerminalPane(IxbeZa.TerminalControl control)
         {
             _control = control;
             DoubleBuffered = true;
             SetStyle(ControlStyles.Selectable, true);
+            UpdateFont();
         }
 
         public ConnectionTag ConnectionTag
@@ -213,11 +216,7 @@ namespace Poderosa.Terminal
         /// </summary>
         public Size TerminalSize
         {
-            get
-            {
-                Size cell = CellSize();
-                return new Size(Math.Max(1, ClientSize.Width / cell.Width), Math.Max(1, ClientSize.Height / cell.Height));
-            }
+            get { return new Size(Math.Max(1, ClientSize.Width / _cell.Width), Math.Max(1, ClientSize.Height / _cell.Height)); }
         }
 
         public void Attach(ConnectionTag tag)
@@ -226,6 +225,7 @@ namespace Poderosa.Terminal
             if (tag.RenderProfile.FontSize <= 0) tag.RenderProfile.FontSize = _profile.FontSize;
             _tag = tag;
             tag.Receiver.DataArrived += OnDataArrived;
+            UpdateFont();
             OnResize(EventArgs.Empty);
         }
 
@@ -234,6 +234,7 @@ namespace Poderosa.Terminal
             if (_tag != null)
                 _tag.Receiver.DataArrived -= OnDataArrived;
             _tag = null;
+            UpdateFont();
             Invalidate();
         }
 
@@ -269,21 +270,26 @@ namespace Poderosa.Terminal
             current.UseClearType = profile.UseClearType;
             if (!string.IsNullOrEmpty(profile.FontName)) current.FontName = profile.FontName;
             if (profile.FontSize > 0) current.FontSize = profile.FontSize;
+            UpdateFont();
             OnResize(EventArgs.Empty);
         }
 
-        private Font CreateFont()
+        /// <summary>
+        /// Takes the current profile's font and measures its character cell, once per profile
+        /// change rather than at every paint.
+        /// </summary>
+        private void UpdateFont()
         {
-            return new Font(Profile.FontName ?? _profile.FontName, Profile.FontSize > 0 ? Profile.FontSize : _profile.FontSize);
+            if (_font != null) _font.Dispose();
+            _font = new Font(Profile.FontName ?? _profile.FontName, Profile.FontSize > 0 ? Profile.FontSize : _profile.FontSize);
+            Size size = TextRenderer.MeasureText("W", _font, Size.Empty, TextFormatFlags.NoPadding);
+            _cell = new Size(Math.Max(1, size.Width), Math.Max(1, size.Height));
         }
 
-        private Size CellSize()
+        protected override void Dispose(bool disposing)
         {
-            using (Font font = CreateFont())
-            {
-                Size size = TextRenderer.MeasureText("W", font, Size.Empty, TextFormatFlags.NoPadding);
-                return new Size(Math.Max(1, size.Width), Math.Max(1, size.Height));
-            }
+            if (disposing && _font != null) _font.Dispose();
+            base.Dispose(disposing);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -292,26 +298,24 @@ namespace Poderosa.Terminal
             e.Graphics.Clear(profile.BackColor);
             TerminalDocument document = Document;
             if (document == null) return;
-            Size cell = CellSize();
-            using (Font font = CreateFont())
             lock (document)
             {
                 int last = Math.Max(0, document.Lines.Count - 1 - _scrollBack);
                 _firstShown = Math.Max(0, last - TerminalSize.Height + 1);
                 for (int i = _firstShown; i <= last; i++)
                 {
-                    Point at = new Point(0, (i - _firstShown) * cell.Height);
+                    Point at = new Point(0, (i - _firstShown) * _cell.Height);
                     Color color = profile.ForeColor;
                     if (GEnv.TextSelection.Contains(document, i))
                     {
                         using (Brush selected = new SolidBrush(profile.ForeColor))
-                            e.Graphics.FillRectangle(selected, 0, at.Y, ClientSize.Width, cell.Height);
+                            e.Graphics.FillRectangle(selected, 0, at.Y, ClientSize.Width, _cell.Height);
                         color = profile.BackColor;
                     }
-                    TextRenderer.DrawText(e.Graphics, document.Lines[i].ToString(), font, at, color, TextFormatFlags.NoPadding | TextFormatFlags.NoPrefix);
+                    TextRenderer.DrawText(e.Graphics, document.Lines[i].ToString(), _font, at, color, TextFormatFlags.NoPadding | TextFormatFlags.NoPrefix);
                 }
                 if (_scrollBack == 0)
-                    DrawCaret(e.Graphics, new Rectangle(document.Column * cell.Width, (last - _firstShown) * cell.Height, cell.Width, cell.Height));
+                    DrawCaret(e.Graphics, new Rectangle(document.Column * _cell.Width, (last - _firstShown) * _cell.Height, _cell.Width, _cell.Height));
             }
         }
 
@@ -342,7 +346,7 @@ namespace Poderosa.Terminal
 
         private int LineAt(int y)
         {
-            return _firstShown + y / CellSize().Height;
+            return _firstShown + y / _cell.Height;
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -422,10 +426,10 @@ namespace Poderosa.Terminal
             base.OnKeyPress(e);
             if (Connection == null) return;
             char c = e.KeyChar;
-            string command = GEnv.Options.SCPCommand;
-            string line = _typed.ToString().Trim();
             if (c == '\r')
             {
+                string command = GEnv.Options.SCPCommand;
+                string line = _typed.ToString().Trim();
                 _typed.Clear();
                 if (!string.IsNullOrEmpty(command) && line.StartsWith(command + " "))
                 {
