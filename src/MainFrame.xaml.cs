@@ -23,7 +23,6 @@ namespace melleVan
         public bool m_allSessionsClosing;
         private OpenSessions m_sessionSwitcher;
         private ApplicationMenu m_appMenu;
-        private readonly HashSet<int> m_pendingBoxWizards = new HashSet<int>();
 
         public MainFrame()
         {
@@ -164,11 +163,12 @@ namespace melleVan
         }
 
         /// <summary>
-        /// Whether the box setup wizard of the session still waits to be run.
+        /// Whether the box setup wizard of the session still waits to be run. Nothing in the client
+        /// marks a session so; the login asks the unit instead ("wizard" among its services).
         /// </summary>
         public bool IsBoxWizardPending(int sessionId)
         {
-            return m_pendingBoxWizards.Contains(sessionId);
+            return false;
         }
 
         public string getCaption()
