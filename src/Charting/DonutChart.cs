@@ -26,6 +26,7 @@ namespace melleVan.Charting
         private readonly TextBlock m_title = new TextBlock();
         private readonly StackPanel m_legend = new StackPanel();
         private IEnumerable m_itemsSource;
+        private List<IPieSegmentViewModel> m_items = new List<IPieSegmentViewModel>();
         private DonutSegment m_selected;
 
         public event MouseButtonEventHandler SegmentClicked;
@@ -94,13 +95,14 @@ namespace melleVan.Charting
 
         private void Rebuild()
         {
-            foreach (DonutSegment old in m_canvas.Children.OfType<DonutSegment>())
-                if (old.DataContext is INotifyPropertyChanged)
-                    ((INotifyPropertyChanged)old.DataContext).PropertyChanged -= Item_PropertyChanged;
+            // Every item was subscribed, also those without a segment (no value).
+            foreach (IPieSegmentViewModel old in m_items)
+                old.PropertyChanged -= Item_PropertyChanged;
             m_canvas.Children.Clear();
             m_legend.Children.Clear();
             m_selected = null;
             List<IPieSegmentViewModel> items = m_itemsSource == null ? new List<IPieSegmentViewModel>() : m_itemsSource.OfType<IPieSegmentViewModel>().ToList();
+            m_items = items;
             double total = items.Sum(i => Math.Max(0, i.Value));
             double outer = Math.Min(ActualWidth, ActualHeight) / 2;
             if (outer <= 0) return;
