@@ -530,11 +530,11 @@ namespace melleVan.Core.ErrorHandling
 				{
 					melleVan.Native.User32.EnableMenuItem( hMenu, SC.CLOSE, MF.GRAYED );
 				}
-			}
-			else if ( msg == WM_CLOSE )
-			{
-				//Do nothing!
-				handled = true;
+				else if ( msg == WM_CLOSE )
+				{
+					//Do nothing!
+					handled = true;
+				}
 			}
 			return IntPtr.Zero; 
 		}
