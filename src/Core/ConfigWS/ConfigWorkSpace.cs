@@ -27,7 +27,6 @@ namespace melleVan.Core.ConfigWS
         private static extern int CWS_SetWorkspaceCallbacks(IntPtr objRef, ConfigWSRefreshAllCallback refreshAllCallback,
                                                                            ConfigWSRefreshCallback refreshCallback,
                                                                            ConfigWSEditCallback editCallback,
-                                                                           ConfigWSNavigateCallback navCallback,
                                                                            ConfigWSNavigateToSlicedConfPage sliceCallback,
                                                                            ConfigWSActionStateCallback actionCallback);
         
@@ -91,7 +90,6 @@ namespace melleVan.Core.ConfigWS
             CWS_SetWorkspaceCallbacks(wksp.m_nativeObjRef, wksp.m_refreshAllCallback,
                                                                       wksp.m_refreshCallback,
                                                                       wksp.m_editCallback,
-                                                                      wksp.m_navCallback,
                                                                       wksp.m_navSlicedCallback,
                                                                       wksp.m_actionCallback);
 
