@@ -10,7 +10,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 using melleVan.Core;
 using melleVan.Core.CloseMessage;
 using TabItem = melleVan.Controls.TabItem;
@@ -241,6 +243,8 @@ namespace melleVan
                 frame.RefreshActiveModule();
                 e.Handled = true;
             }
+            else if ((e.Key == Key.Tab || e.Key == Key.Space) && FocusTakesKey())
+                return;
             else if (e.Key == Key.Tab && (Keyboard.Modifiers & ModifierKeys.Control) == 0)
             {
                 frame.TabNextFocus((Keyboard.Modifiers & ModifierKeys.Shift) != 0);
@@ -251,6 +255,17 @@ namespace melleVan
                 frame.SendSpaceKeyEventToActiveModule();
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// WPF raises the keys bound for hosted windows (terminal, native module window) too, so
+        /// those and the controls that use Space or Tab keep them.
+        /// </summary>
+        private bool FocusTakesKey()
+        {
+            IInputElement focus = Keyboard.FocusedElement;
+            return Native.User32.GetFocus() != new WindowInteropHelper(this).Handle
+                || focus is PasswordBox || focus is ButtonBase || focus is ComboBox;
         }
 
         private void Window_PreviewKeyUp(object sender, KeyEventArgs e)

@@ -1,6 +1,6 @@
 /*
  * The user32.dll imports the client calls: the screen device context, window styles, the system
- * menu, plain window messages and the parent of an adopted window. GetWindowLongPtr and SetWindowLongPtr exist only in the 64-bit
+ * menu, plain window messages, the focused window and the parent of an adopted window. GetWindowLongPtr and SetWindowLongPtr exist only in the 64-bit
  * user32.dll, so a 32-bit process goes to GetWindowLong and SetWindowLong instead.
  */
 using System;
@@ -45,6 +45,9 @@ namespace melleVan.Native
 
         [DllImport("user32.dll")]
         public static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetFocus();
 
         [DllImport("user32.dll")]
         public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
