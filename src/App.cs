@@ -427,7 +427,9 @@ namespace melleVan
                 ReportError report = new ReportError();
                 report.SetCPlusPlusException(errorMsg, dumpfile);
                 report.Create();
-                report.ShowDialog();
+                // Create builds only the first report; a later failure adds no empty window.
+                if (report.Content != null)
+                    report.ShowDialog();
             });
         }
 
@@ -438,7 +440,8 @@ namespace melleVan
                 ReportError report = new ReportError();
                 report.SetCSharpException(ex);
                 report.Create();
-                report.ShowDialog();
+                if (report.Content != null)
+                    report.ShowDialog();
             });
         }
 
