@@ -59,9 +59,9 @@ namespace melleVan.Login
             {
                 ParentLogin = null;
 
-                // True only when the stored setting is not 0; the default 0 shows the description
-                // first, as the session tabs show the name first.
-                SwapTitles = AppSettings.read("Settings", "swapTitles", 0) != 0;
+                // True when the stored setting is 0, which is also the default when the setting is
+                // absent.
+                SwapTitles = AppSettings.read("Settings", "swapTitles", 0) == 0;
 
                 LoadRecentListEntries();
 
