@@ -335,13 +335,17 @@ namespace melleVan
             return result;
         }
 
+        /// <summary>
+        /// Posted, so that a window reported while switchModule creates it is shown once that
+        /// module is the active one.
+        /// </summary>
         private void OnModuleCreated(int sessionId, uint moduleId, IntPtr moduleMainWnd)
         {
-            OnUIThread(() =>
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 SessionFrame frame = FindFrame(sessionId);
                 if (frame != null) frame.ModuleCreatedMessage(moduleId, moduleMainWnd);
-            });
+            }));
         }
 
         private void OnModuleConnectComplete(int sessionId, uint moduleId)
