@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Threading;
 using melleVan.Controls;
 using melleVan.Core.ConfigWS;
 
@@ -12,7 +13,7 @@ namespace melleVan.Core
     /// <summary>
     /// Configuration page usable for either a management or a box module ID; it adds no ribbon
     /// panels. Once its window exists it loads the configuration workspace and shows the
-    /// workspace's sections and directories in place of the window; the pages native code opens
+    /// workspace's sections and directories above the window; the pages native code opens
     /// show there too.
     /// </summary>
     public class ConfigModule : nativeModule
@@ -43,17 +44,22 @@ namespace melleVan.Core
             m_workspace = ConfigWorkSpace.getDefaultWorkspace(hWnd, this);
             if (m_workspace == null)
                 return;
-            m_workspace.OnRefreshAll += ShowOverview;
-            m_workspace.OnRefresh += fullkey => ShowOverview();
-            m_workspace.OnEditEntry += OpenEntry;
+            // Native code raises these; they are answered on the UI thread.
+            Dispatcher ui = m_pageHost.Dispatcher;
+            m_workspace.OnRefreshAll += () => ui.Invoke(ShowOverview);
+            m_workspace.OnRefresh += fullkey => ui.Invoke(ShowOverview);
+            m_workspace.OnEditEntry += fullkey => ui.Invoke(() => OpenEntry(fullkey));
             m_workspace.OnNavigate += OpenEntry;
-            m_workspace.OnSlicedPage += ShowSlicedPage;
-            m_workspace.OnActionState += state => m_pageHost.Cursor = state != 0 ? Cursors.Wait : null;
+            m_workspace.OnSlicedPage += (wnd, evt, title, path, siblingPaths, siblingTitles) =>
+                ui.Invoke(() => ShowSlicedPage(wnd, evt, title, path, siblingPaths, siblingTitles));
+            m_workspace.OnActionState += state => ui.Invoke(() => { m_pageHost.Cursor = state != 0 ? Cursors.Wait : null; });
 
-            // The pages take the place of the module's window in the session tab.
+            // The pages stand above the module's window, which keeps its own view and buttons.
             UIElement window = m_NativeHWNDControl;
-            window.Visibility = Visibility.Collapsed;
             Grid area = new Grid();
+            area.RowDefinitions.Add(new RowDefinition());
+            area.RowDefinitions.Add(new RowDefinition());
+            Grid.SetRow(window, 1);
             area.Children.Add(window);
             area.Children.Add(m_pageHost);
             m_NativeHWNDControl = area;
