@@ -307,6 +307,7 @@ namespace melleVan.Controls
 					{
 						ConfigNGSuperNode entry_hdr = new ConfigNGSuperNode(cwsE, clickCB);
 						addElement(entry_hdr);
+						idx++;
 					}
 				}
 				for (int i = idx; i < container.EntriesCount; i++)

@@ -85,7 +85,7 @@ namespace melleVan.Controls
 					case ConfigWSEntry.ConfigWSEntryType.SUPERNODE:
 					{
 						ConfigNGSuperNode Supernode = new ConfigNGSuperNode(went, callback);						
-						baseGroup = new ConfigNGGroup(went as ConfigWSContainer, callback, frame);
+						baseGroup = new ConfigNGGroup(string.Empty);
 						baseGroup.addElement(Supernode);
 						addGroup(baseGroup);
 						break;
