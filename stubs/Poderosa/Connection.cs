@@ -287,6 +287,11 @@ namespace Poderosa.Connection
         /// </summary>
         internal event EventHandler DataArrived;
 
+        /// <summary>
+        /// Raised on the receiving thread when the shell has ended.
+        /// </summary>
+        internal event EventHandler ChannelClosed;
+
         public void Listen()
         {
             Channel.Start();
@@ -319,6 +324,8 @@ namespace Poderosa.Connection
 
         public void OnChannelClosed()
         {
+            if (ChannelClosed != null)
+                ChannelClosed(this, EventArgs.Empty);
         }
 
         public void OnConnectionClosed()

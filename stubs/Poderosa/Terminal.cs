@@ -225,6 +225,7 @@ namespace Poderosa.Terminal
             if (tag.RenderProfile.FontSize <= 0) tag.RenderProfile.FontSize = _profile.FontSize;
             _tag = tag;
             tag.Receiver.DataArrived += OnDataArrived;
+            tag.Receiver.ChannelClosed += OnChannelClosed;
             UpdateFont();
             OnResize(EventArgs.Empty);
         }
@@ -232,7 +233,10 @@ namespace Poderosa.Terminal
         public void Detach()
         {
             if (_tag != null)
+            {
                 _tag.Receiver.DataArrived -= OnDataArrived;
+                _tag.Receiver.ChannelClosed -= OnChannelClosed;
+            }
             _tag = null;
             UpdateFont();
             Invalidate();
@@ -242,6 +246,21 @@ namespace Poderosa.Terminal
         {
             if (IsHandleCreated)
                 BeginInvoke(new MethodInvoker(Invalidate));
+        }
+
+        /// <summary>
+        /// After `exit` the pane lets its connection go, so typing sends nothing and the next
+        /// activation connects again.
+        /// </summary>
+        private void OnChannelClosed(object sender, EventArgs e)
+        {
+            if (IsHandleCreated)
+                BeginInvoke(new MethodInvoker(() =>
+                {
+                    if (_tag == null || _tag.Receiver != sender) return;
+                    _tag.Connection.Close();
+                    Detach();
+                }));
         }
 
         /// <summary>
