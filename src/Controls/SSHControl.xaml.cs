@@ -100,6 +100,8 @@ namespace melleVan.Controls
                 if (App.MessageBox(message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     m_ProgressBorder.Visibility = Visibility.Visible;
+                    m_TotalProcessed = 0;
+                    m_lastProcessed = 0;
                     m_terminal.StartSending();
                 }
                 else
