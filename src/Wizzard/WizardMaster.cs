@@ -125,11 +125,12 @@ namespace melleVan.Wizzard
                 string[] words = command.Split(' ');
                 string setting = words.Length > 1 ? words[0] + " " + words[1] : words[0];
                 OnStatus(string.Format("Sending {0} ...", setting));
-                int retCode = 0;
-                string reply = string.Empty;
-                if (!SessionInfo.Command(command + "\n", ref retCode, ref reply))
+                // Over the session's id, as a CC session's ConfigClient holds no native handle;
+                // only a return of 1 counts as success.
+                StringBuilder reply = new StringBuilder(8192);
+                if (nativeSessionCommunication.SessionCommand(SessionInfo.SessionID, command + "\n", reply, reply.Capacity, (int)ServiceType.Control) != 1)
                 {
-                    string error = string.IsNullOrEmpty(reply) ? string.Format("The unit refused \"{0}\".", setting) : reply;
+                    string error = reply.Length == 0 ? string.Format("The unit refused \"{0}\".", setting) : reply.ToString();
                     SetData("error", error);
                     if (ConfigSubmitted != null) ConfigSubmitted(ConfigSubmissionResult.Fail, error);
                     return;
