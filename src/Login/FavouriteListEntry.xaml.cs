@@ -235,7 +235,10 @@ namespace melleVan.Login
             if (e.ClickCount != 2) return;
             m_textboxNameEdit.Text = Description;
             m_textboxNameEdit.Visibility = Visibility.Visible;
+            m_displayTopLine.Visibility = Visibility.Hidden;
             m_textboxNameEdit.Focus();
+            // The list item would take the focus from the edit box.
+            e.Handled = true;
         }
 
         private void OnEntry_RenameKey(object sender, KeyEventArgs e)
@@ -248,6 +251,7 @@ namespace melleVan.Login
         {
             if (m_textboxNameEdit.Visibility != Visibility.Visible) return;
             m_textboxNameEdit.Visibility = Visibility.Collapsed;
+            m_displayTopLine.Visibility = Visibility.Visible;
             SessionInfo.Desc = m_textboxNameEdit.Text.Trim();
             SetDisplayText();
             if (OnRenameFinished != null)
