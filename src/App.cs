@@ -426,23 +426,24 @@ namespace melleVan
 
         private void OnDumpHandle(string errorMsg, string dumpfile)
         {
-            OnUIThread(() =>
-            {
-                ReportError report = new ReportError();
-                report.SetCPlusPlusException(errorMsg, dumpfile);
-                report.Create();
-                // Create builds only the first report; a later failure adds no empty window.
-                if (report.Content != null)
-                    report.ShowDialog();
-            });
+            ShowReport(report => report.SetCPlusPlusException(errorMsg, dumpfile));
         }
 
         private void ReportException(Exception ex)
         {
+            ShowReport(report => report.SetCSharpException(ex));
+        }
+
+        /// <summary>
+        /// setFailure passes the failure in before Create. Create builds only the first report; a
+        /// later failure adds no empty window.
+        /// </summary>
+        private void ShowReport(Action<ReportError> setFailure)
+        {
             OnUIThread(() =>
             {
                 ReportError report = new ReportError();
-                report.SetCSharpException(ex);
+                setFailure(report);
                 report.Create();
                 if (report.Content != null)
                     report.ShowDialog();
