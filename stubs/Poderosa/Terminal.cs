@@ -257,9 +257,8 @@ namespace Poderosa.Terminal
             if (IsHandleCreated)
                 BeginInvoke(new MethodInvoker(() =>
                 {
-                    if (_tag == null || _tag.Receiver != sender) return;
-                    _tag.Connection.Close();
-                    Detach();
+                    if (_tag != null && _tag.Receiver == sender)
+                        _control.Close();
                 }));
         }
 
