@@ -49,7 +49,6 @@ namespace melleVan.Core
             m_workspace.OnRefreshAll += () => ui.Invoke(ShowOverview);
             m_workspace.OnRefresh += fullkey => ui.Invoke(ShowOverview);
             m_workspace.OnEditEntry += fullkey => ui.Invoke(() => OpenEntry(fullkey));
-            m_workspace.OnNavigate += OpenEntry;
             m_workspace.OnSlicedPage += (wnd, evt, title, path, siblingPaths, siblingTitles) =>
                 ui.Invoke(() => ShowSlicedPage(wnd, evt, title, path, siblingPaths, siblingTitles));
             m_workspace.OnActionState += state => ui.Invoke(() => { m_pageHost.Cursor = state != 0 ? Cursors.Wait : null; });
