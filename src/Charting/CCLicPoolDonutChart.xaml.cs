@@ -138,7 +138,7 @@ namespace melleVan.Charting
                         stateSegment1.maxValue = m_dataSets[key].Item2;
                         segments[idx].Add(stateSegment1);
                         // Overuse swaps the free part for a red part of used - max.
-                        if (stateSegment1.Value > stateSegment.maxValue && !IsUnlimited)
+                        if (stateSegment1.Value > stateSegment.maxValue && stateSegment.maxValue != -1)
                         {
                             stateSegment.Value = stateSegment1.Value - stateSegment.maxValue;
                             stateSegment.maxValue = stateSegment.maxValue + (int)((double)2.0 * stateSegment.Value);
@@ -231,7 +231,7 @@ namespace melleVan.Charting
                     {
                         m_legendData.Add(newData[0]);
 
-                        if (IsUnlimited)
+                        if (((StateSegment)newData[0]).maxValue == -1)
                         {
                             m_legendData[m_legendData.Count - 1].Name += " [Unlimited]";
                             // An unlimited pool has no meaningful free/used ratio, so the ring is
@@ -270,17 +270,17 @@ namespace melleVan.Charting
                 return -1;
             else if (y[0].Name == "Base")
                 return 1;
-            else if (x[0].Name.StartsWith("Energize Update"))
+            else if (x[0].Name.StartsWith("Energize Update") && !y[0].Name.StartsWith("Energize Update"))
                 return -1;
-            else if (y[0].Name.StartsWith("Energize Update"))
+            else if (y[0].Name.StartsWith("Energize Update") && !x[0].Name.StartsWith("Energize Update"))
                 return 1;
             else if (x[0].Name == "Malware Protection")
                 return -1;
             else if (y[0].Name == "Malware Protection")
                 return 1;
-            else if (x[0].Name.StartsWith("Advanced Threat"))
+            else if (x[0].Name.StartsWith("Advanced Threat") && !y[0].Name.StartsWith("Advanced Threat"))
                 return -1;
-            else if (y[0].Name.StartsWith("Advanced Threat"))
+            else if (y[0].Name.StartsWith("Advanced Threat") && !x[0].Name.StartsWith("Advanced Threat"))
                 return 1;
             else if (x[0].Name == "Advanced Remote Access")
                 return -1;
