@@ -278,7 +278,7 @@ namespace melleVan.Controls
 
                 // wrap doc into our new processing wrapper class.
                 prnDlg.PrintDocument(new DocumentPaginatorWrapper(paginator, paginator.PageSize, new Size(0, 0)), this.Title);
-                System.Windows.Input.Mouse.OverrideCursor = Cursors.Arrow;
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
         }
     }
