@@ -51,6 +51,7 @@ namespace melleVan.Controls {
         private ConfigNGClickable m_new;
         private ConfigNGClickable m_delete;
         private ConfigNGClickable m_edit;
+        private List<ConfigNGClickable> m_entryActions = new List<ConfigNGClickable>();
 
         #region IConfigNGPage implementation
         public ConfigWSEntry Entry {
@@ -236,8 +237,11 @@ namespace melleVan.Controls {
         public void load(ConfigWSContainer dir, bool clear) {
             if (dir == null) return;
             if (m_entries == null) m_entries = new ConfigNGDirectoryEntries();
-            else if (clear) m_entries.Clear();
-            if (clear) this.m_actionPanel.Children.Clear();
+            else if (clear) {
+                m_entries.Clear();
+                foreach (ConfigNGClickable a in m_entryActions) this.m_actionPanel.Children.Remove(a);
+                m_entryActions.Clear();
+            }
 
             if (dir.hasAttribute("level")) {
                 int level = System.Convert.ToInt32(dir.getAttribute("level"));
@@ -305,6 +309,7 @@ namespace melleVan.Controls {
                         ConfigNGClickable clk = ConfigNGHelper.create(entry, entry.Label, m_callback);
                         clk.Margin = new System.Windows.Thickness(5.0,0.0,5.0,0.0);
                         this.m_actionPanel.Children.Add(clk);
+                        m_entryActions.Add(clk);
                         break;
                 }
             }
