@@ -74,8 +74,15 @@ namespace melleVan.Controls
 			bool active = true;
 			if (container.hasAttribute("active"))
 			{
-				int active_i = Convert.ToInt32(container.getAttribute("active"));
-				active = (active_i == 1);
+				try
+				{
+					int active_i = Convert.ToInt32(container.getAttribute("active"));
+					active = (active_i == 1);
+				}
+				catch (Exception ex)
+				{
+					debugStr += string.Format("Error converting value 'active' in Group: {0}.\n", container.Key);
+				}
 			}
 
 			if (container.hasAttribute("width"))
@@ -189,6 +196,10 @@ namespace melleVan.Controls
 						break;
 					default:
 						throw new NotSupportedException(string.Format("ConfigWSEntry of type {0} not supported as standalone within ConfigWSGroup", cwsE.Type));
+				}
+				if (debugStr != string.Empty)
+				{
+					App.MessageBox(string.Format("An error occured while reading workspace configuration! \n\n{0}", debugStr));
 				}
 			}
 			else
