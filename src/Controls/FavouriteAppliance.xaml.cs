@@ -635,8 +635,8 @@ namespace melleVan.Controls
         public bool doesIntersect(Point pt)
         {
             if (this.Visibility != System.Windows.Visibility.Visible) return false;
-            Point posSize = new Point(this.ActualWidth, this.ActualHeight);
-            posSize = m_parent.Transform.Transform(posSize);
+            Point posSize = m_parent.Transform.Transform(new Point(this.ActualWidth, this.ActualHeight));
+            posSize = posSize - (Vector)m_parent.Transform.Transform(new Point());
 
             Rect bbox = new Rect(RenderPosition.X, RenderPosition.Y, posSize.X, posSize.Y);
             return bbox.Contains(pt);
