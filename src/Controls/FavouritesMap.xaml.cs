@@ -131,10 +131,12 @@ namespace melleVan.Controls {
         Assembly a = Assembly.GetExecutingAssembly();
         String resName = "melleVan.Themes.SvgMaps.xaml";
 
-        Stream s = a.GetManifestResourceStream(resName);
-        byte[] assy = new byte[s.Length];
+        byte[] assy;
+        using (Stream s = a.GetManifestResourceStream(resName)) {
+          assy = new byte[s.Length];
 
-        s.Read(assy, 0, assy.Length);
+          s.Read(assy, 0, assy.Length);
+        }
 
         String tempPath = System.IO.Path.Combine(App.AppTempPath, "SvgMaps.xaml");
         File.WriteAllBytes(tempPath, assy);
@@ -150,8 +152,9 @@ namespace melleVan.Controls {
     public void setupMap() {
       String path = App.Instance.MapPath;
 
-      ResourceDictionary resources
-        = (ResourceDictionary)XamlReader.Load(new XmlTextReader(path));
+      ResourceDictionary resources;
+      using (XmlTextReader reader = new XmlTextReader(path))
+        resources = (ResourceDictionary)XamlReader.Load(reader);
 
       foreach (String key in resources.Keys) {
         Object entry = resources[key];
@@ -385,8 +388,13 @@ namespace melleVan.Controls {
         if (m_maps.Count > 0) {
           m_maps.Values[0].Focus();
         }
-      } catch (Exception) {
-
+      } catch (Exception ex) {
+        App.MessageBox("Could not import the map layout: " + ex.Message,
+          MessageBoxButton.OK, MessageBoxImage.Warning);
+        if (m_maps.Count == 0) {
+          WorldCanvas fallback = AddMap(getDefaultMap(), MapPlacement.Fill);
+          fallback.Setup(0, 0, 0, 0, 1.0, true);
+        }
       }
     }
 
@@ -467,6 +475,7 @@ namespace melleVan.Controls {
             RegistryKey HKCU_Element = HKCU_MapPlacement.CreateSubKey(e.Id);
             HKCU_Element.SetValue("x", e.Position.X);
             HKCU_Element.SetValue("y", e.Position.Y);
+            HKCU_Element.Close();
           }
 
           if (kvp.Value.ElementGroups.Count > 0) {
@@ -482,14 +491,21 @@ namespace melleVan.Controls {
               HKCU_Group.SetValue("center", grp.Center);
 
               int j = 0;
+              RegistryKey HKCU_GroupParent = HKCU_Group;
               HKCU_Group = HKCU_Group.CreateSubKey("elements");
+              HKCU_GroupParent.Close();
               foreach (FavouriteAppliance e in grp.Elements) {
                 HKCU_Group.SetValue(j.ToString(), e.Id);
                 j++;
               }
+              HKCU_Group.Close();
             }
+            HKCU_CollisionGroups.Close();
           }
+          HKCU_MapPlacement.Close();
         }
+        HKCU_favmaps.Close();
+        HKCU.Close();
       }
       catch (Exception) {
         Debugger.Break();
@@ -581,6 +597,7 @@ namespace melleVan.Controls {
 
             double x = Convert.ToDouble(HKCU_Element.GetValue("x"));
             double y = Convert.ToDouble(HKCU_Element.GetValue("y"));
+            HKCU_Element.Close();
 
             wc.addElement(e);
             e.Position = new Point(x, y);
@@ -597,6 +614,8 @@ namespace melleVan.Controls {
 
               try {
                 String[] s = strCenter.Split(new char[] { ';' });
+                if (s.Length < 2)
+                  s = strCenter.Split(new char[] { ',' });
                 center = new Point(Convert.ToDouble(s[0]), Convert.ToDouble(s[1]));
               } catch (Exception ex) {
               }
@@ -611,6 +630,8 @@ namespace melleVan.Controls {
                   el.Add(fa);
                 }
               }
+              HKCU_Elements.Close();
+              HKCU_Group.Close();
 
               CollidingGroup grp = new CollidingGroup(wc, el);
               grp.align(radius);
@@ -618,11 +639,14 @@ namespace melleVan.Controls {
               wc.ElementGroups.Add(grp);
               wc.translate2(1.0, 0);
             }
+            HKCU_CollisionGroups.Close();
           }
+          HKCU_MapPlacement.Close();
         } catch (Exception ex) {
         }
       }
 
+      HKCU_favmaps.Close();
       m_loaded = true;
     }
 
