@@ -420,6 +420,7 @@ namespace melleVan.Controls
           }
           catch (Exception) {
           }
+        reg.Close();
         update();
       }
 
@@ -441,6 +442,7 @@ namespace melleVan.Controls
           }
           catch (Exception) {
           }
+        reg.Close();
         update();
       }
     }
