@@ -14,7 +14,11 @@ namespace melleVan.Controls
            object parameter, System.Globalization.CultureInfo culture)
         {
             ContentPresenter item = value as ContentPresenter;
+            if (item == null)
+                return false;
             ItemsControl ic = ItemsControl.ItemsControlFromItemContainer(item);
+            if (ic == null)
+                return false;
             int i = ic.ItemContainerGenerator.IndexFromContainer(item);
             // Example: with four items, the container at index 3 yields true.
             return (i == ic.Items.Count - 1);
