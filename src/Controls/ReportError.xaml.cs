@@ -160,12 +160,12 @@ namespace melleVan.Controls
 
                 try
                 {
-                    // With a dump path, the log sits beside it: "C:\R\crash.dmp" splits to
-                    // "C:\R\crash" and becomes "C:\R\crash.log". Without one, the name is built
+                    // With a dump path, the log sits beside it: "C:\R\crash.dmp"
+                    // becomes "C:\R\crash.log". Without one, the name is built
                     // from a prefix, the process id, the thread id, the date as yyyyMMdd and the
                     // time as HHmmss under the application's error-report folder.
                     if (m_pathDumpfile != "")
-                        m_pathLogfile = m_pathDumpfile.Split('.')[0] + ".log";
+                        m_pathLogfile = Path.ChangeExtension(m_pathDumpfile, ".log");
                     else
                         m_pathLogfile = String.Format("{3}NGADMIN-{0}-{1}-{2:yyyy}{2:MM}{2:dd}-{2:HH}{2:mm}{2:ss}.log", Process.GetCurrentProcess().Id, AppDomain.GetCurrentThreadId(), DateTime.Now, App.ApplicationFolder + "\\ngadmin\\ErrorReports\\");
 
@@ -458,10 +458,10 @@ namespace melleVan.Controls
             {
                 // The description file takes the log name with its extension swapped, so
                 // "crash.log" gives "crash.dsc".
-                string pathDescriptionfile = m_pathLogfile.Split('.')[0] + ".dsc";
+                string pathDescriptionfile = Path.ChangeExtension(m_pathLogfile, ".dsc");
 
                 Directory.CreateDirectory(m_reportDirectory);
-                FileStream fs = new FileStream(m_pathLogfile.Split('.')[0] + ".dsc", FileMode.Create);
+                FileStream fs = new FileStream(pathDescriptionfile, FileMode.Create);
                 using (StreamWriter res = new StreamWriter(fs))
                 {
                     res.Write(description);
@@ -544,19 +544,19 @@ namespace melleVan.Controls
                 string src;
                 string dest;
 
-                if (m_pathLogfile != "")
+                if (m_pathLogfile != "" && File.Exists(m_pathLogfile))
                 {
                     src = m_pathLogfile;
                     dest = fbd.SelectedPath + "\\" + m_nameLogfile;
 
-                    File.Copy(src, dest);
+                    File.Copy(src, dest, true);
                 }
-                if (m_pathDumpfile != "")
+                if (m_pathDumpfile != "" && File.Exists(m_pathDumpfile))
                 {
                     src = m_pathDumpfile;
                     dest = fbd.SelectedPath + "\\" + m_nameDumpfile;
 
-                    File.Copy(src, dest);
+                    File.Copy(src, dest, true);
                 }
             }
         }
