@@ -121,7 +121,7 @@ namespace melleVan.Controls
 
         /// <summary>
         /// Starts invalid with the message "Required". Selection is valid once an item index is
-        /// selected. Text is valid with no rule set; otherwise the rule's result decides, and the
+        /// selected, and an editable selection also once text is typed. Text is valid with no rule set; otherwise the rule's result decides, and the
         /// rule's string error replaces the default message.
         /// </summary>
         public bool Validate()
@@ -138,6 +138,10 @@ namespace melleVan.Controls
                     }
                     break;
                 case InputFieldType.EditableSelection:
+                    {
+                        ComboBox cbx = GetValueControl<ComboBox>();
+                        valid = (cbx.SelectedIndex != -1) || !string.IsNullOrEmpty(cbx.Text);
+                    }
 
                     break;
                 case InputFieldType.Text:
