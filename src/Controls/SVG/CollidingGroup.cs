@@ -99,7 +99,7 @@ namespace melleVan.Controls.SVG
             // the open appliances are the elements
             double rad = m_radius * 2;
 
-            double degreeIncrement = 360 / m_elements.Count;
+            double degreeIncrement = 360.0 / m_elements.Count;
             double currentDegree = 0;
             if (!m_sorted)
             {
@@ -131,7 +131,7 @@ namespace melleVan.Controls.SVG
                 foreach (FavouriteAppliance c in m_parent.Collide(ap))
                 {
                     FavouriteAppliance fav = c as FavouriteAppliance;
-                    if (!m_elements.Contains(fav))
+                    if (!m_elements.Contains(fav) && !elements.Contains(fav))
                     {
                         elements.Add(fav);
                     }
