@@ -48,7 +48,8 @@ namespace melleVan.Controls.SVG {
                 UpdatePosition();
             }
 
-            Show(m_parent.MapHost.ShowTunnelGraphics && !m_parent.MapHost.IsEditing);
+            if (m_line != null)
+                Show(m_parent.MapHost.ShowTunnelGraphics && !m_parent.MapHost.IsEditing);
         }
 
         public void Show(bool show) {
