@@ -152,6 +152,19 @@ namespace melleVan.Controls
         }
         public void SetVerticalOffset(double offset)
         {
+            // If the point is beyond the bounds of what the ScrollViewer says it should be, adjust to be within bounds
+            if (offset < 0 || m_viewport.Height >= m_extent.Height)
+            {
+                offset = 0;
+            }
+            else
+            {
+                if (offset + m_viewport.Height >= m_extent.Height)
+                {
+                    offset = m_extent.Height - m_viewport.Height;
+                }
+            }
+
             double ofs = m_offset.Y - offset;
             m_parent.translate2(0, ofs);
             m_offset.Y = offset;
