@@ -76,7 +76,7 @@ namespace melleVan.Controls {
         /// </summary>
         private TreeListViewItem findFirstExpanded(TreeListViewItem item) {
             foreach (var o in item.Items) {
-                TreeListViewItem container = ItemContainerGenerator.ContainerFromItem(o) as TreeListViewItem;
+                TreeListViewItem container = item.ItemContainerGenerator.ContainerFromItem(o) as TreeListViewItem;
 
                 if (container == null) continue;
 
@@ -92,7 +92,7 @@ namespace melleVan.Controls {
         private TreeListViewItem findLast(TreeListViewItem item) {
             TreeListViewItem last = null;
             foreach (var o in item.Items) {
-                TreeListViewItem container = ItemContainerGenerator.ContainerFromItem(o) as TreeListViewItem;
+                TreeListViewItem container = item.ItemContainerGenerator.ContainerFromItem(o) as TreeListViewItem;
 
                 if (container == null) continue;
 
