@@ -46,6 +46,7 @@ namespace melleVan.Controls {
             m_info = new List<string>(datav);
 
             if (m_info.Count < 16) {
+                m_info = null;
                 return;
             }
 
