@@ -288,7 +288,7 @@ namespace melleVan.Controls
                 remY = size.Height - mapCenter.Y - size.Height / 2;
             }
 
-            if (remX > 0 || remY > 0)
+            if (remX < 0 || remY < 0)
             {
                 translate2(remX, remY);
             }
@@ -1052,8 +1052,8 @@ namespace melleVan.Controls
 			{
 				string id = m_dragElement.Id;
 
-				DragDrop.DoDragDrop(m_rootCanvas, m_dragElement.Info, DragDropEffects.Move);
-				removeElement(id);
+				if (DragDrop.DoDragDrop(m_rootCanvas, m_dragElement.Info, DragDropEffects.Move) == DragDropEffects.Move)
+					removeElement(id);
 
 				m_dragElement = null;
 			}
@@ -1094,6 +1094,10 @@ namespace melleVan.Controls
                     add.update();
 
                     addElement(add);
+                }
+                else
+                {
+                    e.Effects = DragDropEffects.None;
                 }
             }
         }
