@@ -272,8 +272,8 @@ namespace melleVan.Controls {
 
             currentScale *= delta;
 
-            double xTranslation = -1 * ((mouse.X * currentScale) - phyiscal.X);
-            double yTranslation = -1 * ((mouse.Y * currentScale) - phyiscal.Y);
+            double xTranslation = -1 * ((phyiscal.X * currentScale) - mouse.X);
+            double yTranslation = -1 * ((phyiscal.Y * currentScale) - mouse.Y);
 
             if (m_animatedZoom) {
                 m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, createZoomAnimation(xTranslation, ZoomSpeed), System.Windows.Media.Animation.HandoffBehavior.SnapshotAndReplace);
@@ -311,11 +311,8 @@ namespace melleVan.Controls {
         }
 
         private void doPan(Point pt, double ms) {
-            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, null);
-            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, null);
-
-            m_translation.SetValue(TranslateTransform.XProperty, pt.X);
-            m_translation.SetValue(TranslateTransform.YProperty, pt.Y);
+            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, createPanAnimation(pt.X, ms), System.Windows.Media.Animation.HandoffBehavior.SnapshotAndReplace);
+            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, createPanAnimation(pt.Y, ms), System.Windows.Media.Animation.HandoffBehavior.SnapshotAndReplace);
         }
 
         private void doPan(Point absolute) {
@@ -370,7 +367,7 @@ namespace melleVan.Controls {
                 if (m_panRelative)
                     pt = m_scale.Transform(pt);
 
-                doPan(pt);
+                doPan(new Point(m_dragStartOffset.X + pt.X, m_dragStartOffset.Y + pt.Y));
             }
         }
 
@@ -386,10 +383,12 @@ namespace melleVan.Controls {
         private void reset() {
             m_scale.BeginAnimation(ScaleTransform.ScaleXProperty, createZoomAnimation(1, ZoomSpeed));
             m_scale.BeginAnimation(ScaleTransform.ScaleYProperty, createZoomAnimation(1, ZoomSpeed));
+            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, createZoomAnimation(0, ZoomSpeed), System.Windows.Media.Animation.HandoffBehavior.SnapshotAndReplace);
+            m_translation.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, createZoomAnimation(0, ZoomSpeed), System.Windows.Media.Animation.HandoffBehavior.SnapshotAndReplace);
         }
 
         private void updateScrollInfo() {
-            if (ScaleOnlyFirstChild)
+            if (ScaleOnlyFirstChild || m_backImage == null)
                 return;
 
             Point containerSize = new Point(m_backImage.ActualWidth, m_backImage.ActualHeight);
