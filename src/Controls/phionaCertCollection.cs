@@ -149,6 +149,8 @@ namespace melleVan.Controls
                 pkc.Add(skey);
             }
 
+            k.Close();
+
             return pkc;
         }
     }
@@ -181,6 +183,8 @@ namespace melleVan.Controls
 
                 skc.Add(skey);
             }
+
+            k.Close();
 
             return skc;
         }
