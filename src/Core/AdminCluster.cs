@@ -144,7 +144,10 @@ namespace melleVan.Core
 			AdminRange range = ranges.GetRange(parentModule, Convert.ToInt32(dataSplit[1]));
 			AdminCluster cluster = range.Clusters.GetCluster(txt);
 			if (cluster == null)
+			{
 				cluster = new AdminCluster(parentModule, range, dataSplit[0]);
+				cluster.m_desc = ParseDescription(dataSplit);
+			}
 			else
 			{
 				cluster.m_name = parentModule.ClusterNameAddDesc(dataSplit[0], range.ID.ToString());
