@@ -62,8 +62,8 @@ namespace melleVan.Core
 				return;
 
 			RegistryKey key = Registry.CurrentUser;
-			key = key.OpenSubKey(RegistryRoot, true);
-			key = key.OpenSubKey(section, true);
+			using (RegistryKey rootKey = key.OpenSubKey(RegistryRoot, true))
+				key = rootKey.OpenSubKey(section, true);
 			foreach (var name in key.GetValueNames())
 			{
 				key.DeleteValue(name);
@@ -72,6 +72,7 @@ namespace melleVan.Core
 			{
 				key.DeleteSubKeyTree(name);
 			}
+			key.Close();
 		}
 
 		/// <summary>
@@ -94,16 +95,17 @@ namespace melleVan.Core
 				return false;
 			}
 
-			if (name == "")
-				return true;
-
-			key = rootKey.OpenSubKey(name);
-			if (key == null)
+			using (rootKey)
 			{
-				key = rootKey.CreateSubKey(name);
-				return (key != null);
+				if (name == "")
+					return true;
+
+				key = rootKey.OpenSubKey(name);
+				if (key == null)
+					key = rootKey.CreateSubKey(name);
+				using (key)
+					return (key != null);
 			}
-			return true;
 		}
 
 		/// <summary>
@@ -123,10 +125,13 @@ namespace melleVan.Core
 				return false;
 			}
 
-			if (sectionPath == "")
-				return true;
-			key = rootKey.OpenSubKey(sectionPath);
-			return (key != null);
+			using (rootKey)
+			{
+				if (sectionPath == "")
+					return true;
+				using (key = rootKey.OpenSubKey(sectionPath))
+					return (key != null);
+			}
 		}
 
 		static public bool UseSessionPassword()
@@ -175,6 +180,10 @@ namespace melleVan.Core
 			catch (Exception)
 			{
 			}
+			finally
+			{
+				key.Close();
+			}
 		}
 
 		static public T read<T>(string section, string name, T defaultValue)
@@ -198,6 +207,11 @@ namespace melleVan.Core
 			{
 				return defaultValue;
 			}
+			finally
+			{
+				if (key != null)
+					key.Close();
+			}
 
 			if (value == null)
 				return defaultValue;
@@ -220,6 +234,11 @@ namespace melleVan.Core
 			}
 			catch (Exception)
 			{
+			}
+			finally
+			{
+				if (key != null)
+					key.Close();
 			}
 		}
 
