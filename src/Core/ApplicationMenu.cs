@@ -112,6 +112,7 @@ public partial class ApplicationMenu : Window
             // The menu hides before the command runs. Clearing the selection raises this handler
             // again, but SelectedItem is then null, so nothing runs twice.
             this.Hide();
+            if (m_CurrentListBox != null) DontHightLightItem(appMenuItem);
             this.m_menuItems.SelectedItem = (object)null;
             appMenuItem.executeCommand();
             this.m_handledClose = true;
@@ -239,7 +240,8 @@ public partial class ApplicationMenu : Window
             m_CurrentListBox = m_menuItems;
         // Setting index 0 raises SelectionChanged while the flag is true, so the first key press
         // only highlights the first entry.
-        if (m_CurrentListBox.SelectedIndex < 0) m_CurrentListBox.SelectedIndex = 0;
+        bool firstSelection = m_CurrentListBox.SelectedIndex < 0;
+        if (firstSelection) m_CurrentListBox.SelectedIndex = 0;
         m_NavigatingWithCursors = false;
         if (e.Key == Key.Escape)
         {
@@ -252,17 +254,19 @@ public partial class ApplicationMenu : Window
             }
         }
         // Up and Down stop at the ends and do not wrap. With 5 entries at index 4, Down is
-        // ignored. The flag stays true after the step, so the selection change only moves the
+        // ignored. The flag is true during the step, so the selection change only moves the
         // highlight.
         if (e.Key == Key.Up && m_CurrentListBox.SelectedIndex > 0)
         {
             m_NavigatingWithCursors = true;
             m_CurrentListBox.SelectedIndex--;
+            m_NavigatingWithCursors = false;
         }
-        if (e.Key == Key.Down && m_CurrentListBox.SelectedIndex < m_menuItems.Items.Count-1)
+        if (e.Key == Key.Down && !firstSelection && m_CurrentListBox.SelectedIndex < m_menuItems.Items.Count-1)
         {
             m_NavigatingWithCursors = true;
             m_CurrentListBox.SelectedIndex++;
+            m_NavigatingWithCursors = false;
         }
         // Open
         if (e.Key == Key.Return)
