@@ -132,7 +132,7 @@ namespace melleVan.Core.CloseMessage {
             ButtonResult = IDCANCEL;
             // Setting DialogResult ends ShowDialog. It throws when the window was not shown as a
             // dialog, which is why the assignment is wrapped in a try block.
-            SetDialogResult(null);
+            SetDialogResult(false);
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e) {
