@@ -258,12 +258,12 @@ namespace melleVan.Core.ConfigWS
 
             for (int i = 0; i < count; i++)
             {
-                int valueLen = Marshal.ReadInt32(new IntPtr(ValueLens.ToInt32() + (i * intSize)));
-                int keyLength = Marshal.ReadInt32(new IntPtr(KeyLens.ToInt32() + (i * intSize)));
+                int valueLen = Marshal.ReadInt32(new IntPtr(ValueLens.ToInt64() + (i * intSize)));
+                int keyLength = Marshal.ReadInt32(new IntPtr(KeyLens.ToInt64() + (i * intSize)));
 
                 // Key i starts at byte i*256 of the block, e.g. key 2 at offset 512, and is read
                 // as ANSI for exactly its reported length rather than up to a terminator.
-                String key = Marshal.PtrToStringAnsi(new IntPtr(Keys.ToInt32() + (i * keyLen)), keyLength);
+                String key = Marshal.PtrToStringAnsi(new IntPtr(Keys.ToInt64() + (i * keyLen)), keyLength);
 
                 // Dictionary.Add throws on a duplicate key, so the native side must report unique
                 // keys.
