@@ -65,6 +65,7 @@ namespace melleVan.Core.ErrorHandling {
                     popup.Title = CI.Product + " - " + title;
                     popup.m_Header.Text = title;
                     popup.m_msgList.ItemsSource = msgs;
+                    popup.m_msgList.SelectedIndex = 0;
                     popup.Owner = App.Instance.MainFrameWnd;
                     popup.ShowActivated = false;
 
