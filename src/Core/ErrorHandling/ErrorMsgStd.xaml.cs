@@ -135,6 +135,8 @@ namespace melleVan.Core.ErrorHandling
 			int res = 0;
 
 			Interlocked.Increment( ref m_instCounter );
+			try
+			{
 			// Invoke is synchronous, so res is set by the time the counter is lowered. Building
 			// the window and calling ShowDialog both run on the UI thread.
 			App.Instance.Dispatcher.Invoke( System.Windows.Threading.DispatcherPriority.Normal, new VoidDelegate( () =>
@@ -274,8 +276,11 @@ namespace melleVan.Core.ErrorHandling
 
 				res = msg.ButtonResult;
 			} ) );
-
-			Interlocked.Decrement( ref m_instCounter );
+			}
+			finally
+			{
+				Interlocked.Decrement( ref m_instCounter );
+			}
 			return res;
 		}
 
