@@ -446,6 +446,7 @@ namespace melleVan.Core
 
             if (xLoadData(m_nativeManagedModule, errorMsg, errorMsg.Capacity) == 0)
             {
+                melleVan.App.MessageBox(errorMsg.ToString());
                 LoadDataFailure(roleIDs, levels, rangeIDs);
                 return;
             }
@@ -485,6 +486,8 @@ namespace melleVan.Core
             AdminRole AllRole = m_adminPage.Roles.GetRole(-1);
             if (AllRole == null)
                 m_adminPage.Roles.Add(new AdminRole(this, -1, "<All Operations>"));
+            else
+                AllRole.SetVerifiedByReload();
 
             string[] aRoles = roles.ToString().Split(m_splitTab);
 
@@ -492,7 +495,7 @@ namespace melleVan.Core
             // must come in the same order.
             for (int iRoleCnt = 0; iRoleCnt < cntRole; ++iRoleCnt)
             {
-                int roleID = Marshal.ReadInt32(new IntPtr(roleIDs.ToInt32() + iRoleCnt * iSizeOfInt));
+                int roleID = Marshal.ReadInt32(new IntPtr(roleIDs.ToInt64() + iRoleCnt * iSizeOfInt));
                 AdminRole role = m_adminPage.Roles.GetRole(roleID);
 
                 if (role != null)
@@ -507,7 +510,7 @@ namespace melleVan.Core
 
             for (int iLevelCnt = 0; iLevelCnt < cntLevel; ++iLevelCnt)
             {
-                int level = Marshal.ReadInt32(new IntPtr(levels.ToInt32() + iLevelCnt * iSizeOfInt));
+                int level = Marshal.ReadInt32(new IntPtr(levels.ToInt64() + iLevelCnt * iSizeOfInt));
                 AdminLevel al = m_adminPage.Levels.GetLevel(this, level);
 
                 if (al != null)
@@ -527,7 +530,7 @@ namespace melleVan.Core
                 // out-of-range index.
                 if (iRangeCnt < aRanges.Length)
                 {
-                    int rangeID = Marshal.ReadInt32(new IntPtr(rangeIDs.ToInt32() + iRangeCnt * iSizeOfInt));
+                    int rangeID = Marshal.ReadInt32(new IntPtr(rangeIDs.ToInt64() + iRangeCnt * iSizeOfInt));
                     AdminRange range = m_adminPage.Ranges.GetRange(this, rangeID);
 
                     if (range != null)
