@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Drawing;
+using System.IO;
 
 namespace melleVan.Core
 {
@@ -51,7 +52,9 @@ namespace melleVan.Core
             if (m_ControlIconsBig == null)
             {
                 Assembly currAssembly = Assembly.GetExecutingAssembly();
-                Bitmap bmp = new Bitmap(currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_MCControl_Customs_Big.png"));
+                using (Stream bmpStream = currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_MCControl_Customs_Big.png"))
+                using (Bitmap bmp = new Bitmap(bmpStream))
+                {
                 m_ControlIconsBig = new ImageList();
                 m_ControlIconsBig.ColorDepth = ColorDepth.Depth32Bit;
                 m_ControlIconsBig.ImageSize = DefaultIconTileSize;
@@ -60,6 +63,7 @@ namespace melleVan.Core
                 for (int i = 0; i < bmp.Width; i += DefaultIconTileSize.Width)
                 {
                     m_ControlIconsBig.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  DefaultIconTileSize.Width, DefaultIconTileSize.Height), bmp.PixelFormat));
+                }
                 }
 
 
