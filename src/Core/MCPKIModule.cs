@@ -55,16 +55,22 @@ namespace melleVan.Core
 
             System.Drawing.Bitmap bmp;
 
-            bmp = new System.Drawing.Bitmap(assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_pki_state.png"));
-            for (int i = 0; i < bmp.Width; i += phionaModule.DefaultIconTileSize.Width)
+            using (System.IO.Stream stream = assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_pki_state.png"))
+            using (bmp = new System.Drawing.Bitmap(stream))
             {
-                m_ilPKILogo.Images.Add(bmp.Clone(new System.Drawing.Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bmp.PixelFormat));
+                for (int i = 0; i < bmp.Width; i += phionaModule.DefaultIconTileSize.Width)
+                {
+                    m_ilPKILogo.Images.Add(bmp.Clone(new System.Drawing.Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bmp.PixelFormat));
+                }
             }
 
-            bmp = new System.Drawing.Bitmap(assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_lock_state.png"));
-            for (int i = 0; i < bmp.Width; i += phionaModule.DefaultIconTileSize.Width)
+            using (System.IO.Stream stream = assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_lock_state.png"))
+            using (bmp = new System.Drawing.Bitmap(stream))
             {
-                m_ilLockState.Images.Add(bmp.Clone(new System.Drawing.Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bmp.PixelFormat));
+                for (int i = 0; i < bmp.Width; i += phionaModule.DefaultIconTileSize.Width)
+                {
+                    m_ilLockState.Images.Add(bmp.Clone(new System.Drawing.Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bmp.PixelFormat));
+                }
             }
 
             m_panelCommonButtons = new RibbonPanel("Certificates");
