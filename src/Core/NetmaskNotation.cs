@@ -66,7 +66,7 @@ namespace melleVan.Core
             }
             else
             {
-                StringBuilder sb = new StringBuilder((input.Length * 110 / 100) + 3);
+                StringBuilder sb = new StringBuilder((input.Length * 16) + 3);
                 parseConvertNetmask(input, sb, sb.Capacity);
                 return sb.ToString();
             }
