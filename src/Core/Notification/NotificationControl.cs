@@ -26,7 +26,9 @@ namespace melleVan.Core.Notification {
         /// </summary>
         public void SetSessionId(int sessionId) {
             SessionId = sessionId;
-            m_AllNotificationControl.Add(SessionId, this);
+            lock (m_AllNotificationControl) {
+                m_AllNotificationControl.Add(SessionId, this);
+            }
         }
 
         public int m_MessageCount { get { return m_AllMessages.Count; } }
@@ -46,7 +48,9 @@ namespace melleVan.Core.Notification {
         /// After this removes the entry, AddMessage returns false for this session id.
         /// </summary>
         public void Dispose() {
-            m_AllNotificationControl.Remove(SessionId);
+            lock (m_AllNotificationControl) {
+                m_AllNotificationControl.Remove(SessionId);
+            }
         }
 
         /// <summary>
@@ -69,14 +73,17 @@ namespace melleVan.Core.Notification {
 
             // This is checked before dispatching, so callers learn synchronously whether the
             // message had a target.
-            if (!m_AllNotificationControl.ContainsKey(sessionId))
-                return false;
+            NotificationControl target;
+            lock (m_AllNotificationControl) {
+                if (!m_AllNotificationControl.TryGetValue(sessionId, out target))
+                    return false;
+            }
 
             // Invoke blocks until the message has been added, because the WPF controls must be
             // created on the UI thread.
             App.Instance.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                 new VoidDelegate(delegate {
-                    m_AllNotificationControl[sessionId].AddMessageLocal(title, header, info, details, flags, showDetails);
+                    target.AddMessageLocal(title, header, info, details, flags, showDetails);
                 }));
 
 
