@@ -131,6 +131,7 @@ namespace melleVan.Core.Notification
 			{
 				string path = string.Format( "{0}/{1}", app, imag );
 				imgIcon.Source = new BitmapImage( new Uri( path ) );
+				imgIcon.Visibility = Visibility.Visible;
 			}
 			else
 			{
