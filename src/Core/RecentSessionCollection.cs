@@ -119,7 +119,7 @@ namespace melleVan.Core
                 }
 
                 if (AppSettings.read<string>(RecentSessionCollection.sectionName,
-                                         m_instance[i].RegistryString, "") == "")
+                                         (i < maxInRegistry) ? String.Format("MC{0}", i + 1) : String.Format("Box{0}", i + 1 - maxInRegistry), "") == "")
                 {
                     m_instance.Items[i] = null;
                 }
