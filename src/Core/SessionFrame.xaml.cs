@@ -280,10 +280,14 @@ namespace melleVan.Core
             bool hasFw = false;
             bool hasControl = false;
             phionaModule activeMod = m_activeModule;
-            // Returning here leaves the wait cursor set and m_cancelUpdatePreview true, because
+            // Returning here first resets the wait cursor and m_cancelUpdatePreview, because
             // both were changed above.
             if (activeMod == null)
+            {
+                m_cancelUpdatePreview = false;
+                Mouse.OverrideCursor = null;
                 return;
+            }
 
             if (activeMod.BoxModuleID == BoxModules.Firewall7)
                 hasFw = true;
@@ -347,7 +351,7 @@ namespace melleVan.Core
                     if (serviceKey == "ssh" || serviceKey == "status")
                         // always shown
                         continue;
-                    else if (!oldServices.Contains(serviceKey))
+                    else if (!newServices.Contains(serviceKey))
                     {
                         System.Windows.Forms.RibbonTab remove = orgModuleTabs[serviceKey];
                         phionaModule remMod = (phionaModule)remove.Tag;
@@ -412,6 +416,8 @@ namespace melleVan.Core
                     if (bBuildOSSEC && service == "boxfw" && orgModuleTabs.ContainsKey("firewall"))
                     {
                         tmpTab = orgModuleTabs["firewall"];
+                        idx = getRibbonBoxTabIdx(service);
+                        enumerateBoxModule(service, ref modules);
                     }
                     else
                     {
@@ -1261,7 +1267,7 @@ namespace melleVan.Core
             m_activeModule = mod;
 
             // execute module specific state refreshing, i.e. updating ribbon actions, updating status bar sections and updating size of host control
-            m_activeModule.ModuleActivated();
+            m_activeModule?.ModuleActivated();
 
             App.Instance.MainFrameWnd.UpdateTitle();
         }
