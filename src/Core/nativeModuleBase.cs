@@ -123,11 +123,14 @@ namespace melleVan.Core
             m_ilConnectStateIcons.ImageSize = WiderIconSize;
 
             Assembly currAssembly = Assembly.GetExecutingAssembly();
-            Bitmap bmp = new Bitmap(currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_connstate.png"));
+            using (System.IO.Stream bmpStream = currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_connstate.png"))
+            using (Bitmap bmp = new Bitmap(bmpStream))
+            {
             // The connect-state strip is cut into wider tiles, and UpdateConnectState reads images
             // 0 to 3, so the strip needs at least four tiles.
             for(int i = 0; i < bmp.Width; i+=WiderIconSize.Width)
                 m_ilConnectStateIcons.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  WiderIconSize.Width,WiderIconSize.Height), bmp.PixelFormat));
+            }
 
             // The button starts in the connected look; native code updates it through
             // UpdateConnectState.
