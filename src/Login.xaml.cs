@@ -59,6 +59,7 @@ namespace melleVan
 			// Set focus to the login name field
 			this.setFocusToDefControl();
 
+			this.setupSpaceChecking();
 			this.setupCapsCheck();
 
 			// Reset 'login triggered at' timestamp
@@ -441,12 +442,13 @@ namespace melleVan
 							{
 								// Wizard cancelled or finished with a failure.
 								// Drop session created by 'wizard' command
+								int wizSessionId = m_sessionComObj.SessionID;
 								System.Threading.ThreadStart proc = delegate()
 								{
 									System.Text.StringBuilder buf = new StringBuilder( 4096 );
 
 									Core.nativeSessionCommunication.SessionCommand(
-										(int)m_sessionComObj.SessionID,
+										wizSessionId,
 										"wizard remove\n",
 										buf,
 										buf.Capacity,
