@@ -70,7 +70,7 @@ namespace melleVan.Login
         {
             StartWindowCloseTimer();
 
-            if (this._edgeBrowser != null)
+            if (this._edgeBrowser != null && this._edgeBrowser.CoreWebView2 != null)
             {
                 this._edgeBrowser.Source = this.Model.WebsiteURL;
             }
@@ -109,13 +109,20 @@ namespace melleVan.Login
                 }
                 else
                 {
-                    var cookies = await _edgeBrowser.CoreWebView2.CookieManager.GetCookiesAsync(_edgeBrowser.Source.ToString());
-                    foreach (var cookie in cookies)
+                    try
                     {
-                        if (cookie.IsSession)
+                        var cookies = await _edgeBrowser.CoreWebView2.CookieManager.GetCookiesAsync(_edgeBrowser.Source.ToString());
+                        foreach (var cookie in cookies)
                         {
-                            _edgeBrowser.CoreWebView2.CookieManager.DeleteCookie(cookie);
+                            if (cookie.IsSession)
+                            {
+                                _edgeBrowser.CoreWebView2.CookieManager.DeleteCookie(cookie);
+                            }
                         }
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The browser was disposed while the cookies were being read.
                     }
                 }
             }
@@ -162,10 +169,14 @@ namespace melleVan.Login
                 this._edgeBrowser.CoreWebView2.WebResourceRequested += CoreWebView2_WebResourceRequested;
 #pragma warning restore CA1416
 
+                if (this.IsLoaded)
+                {
+                    this._edgeBrowser.Source = this.Model.WebsiteURL;
+                }
             }
             catch (Exception ex)
             {
-
+                App.MessageBox(ex.Message);
             }
         }
 
