@@ -472,7 +472,6 @@ namespace melleVan
 					RecentSessions.Instance.AppendSession(sessionInfo);
 					Core.RecentSessionCollection.AppendSession(sessionInfo.Type, sessionInfo.Server, sessionInfo.Desc, sessionInfo.UserName);
 				}
-				Cursor = System.Windows.Input.Cursors.Arrow;
 			}
 			catch (Exception ex)
 			{
@@ -482,11 +481,15 @@ namespace melleVan
 					ex.StackTrace
 					);
 			}
-			// Cleared after every attempt. The session object is held only by the handlers that
-			// received it.
-			m_sessionComObj = null;
+			finally
+			{
+				Cursor = System.Windows.Input.Cursors.Arrow;
+				// Cleared after every attempt. The session object is held only by the handlers that
+				// received it.
+				m_sessionComObj = null;
 
-			m_IsConnecting = false;
+				m_IsConnecting = false;
+			}
 		}
 
 		private void ChangeImageTabItem(Core.SessionInformation sessionInfo)
