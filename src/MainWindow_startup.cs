@@ -63,6 +63,7 @@ namespace melleVan {
             var dc = User32.GetDC(IntPtr.Zero);
             int LogicalPixelsX = Gdi32.GetDeviceCaps(dc, DeviceCap.LOGPIXELSX);
             int LogicalPixelsY = Gdi32.GetDeviceCaps(dc, DeviceCap.LOGPIXELSY);
+            User32.ReleaseDC(IntPtr.Zero, dc);
 
             _transformToDip = Matrix.Identity;
             // The logical transform is the inverse scale, so 150 device pixels at 144 DPI map back
@@ -143,8 +144,8 @@ namespace melleVan {
                         char[] tmp = new char[4096];
                         // Reads at most 4096 characters, decoded with the reader's default UTF-8
                         // encoding.
-                        b.Read(tmp, 0, 4096);
-                        data = new string(tmp);
+                        int count = b.Read(tmp, 0, 4096);
+                        data = new string(tmp, 0, count);
                     }
 
                 }
@@ -163,12 +164,12 @@ namespace melleVan {
         /// </summary>
         public static int GET_X_LPARAM(IntPtr lParam)
         {
-            return LOWORD(lParam.ToInt32());
+            return LOWORD(unchecked((int)lParam.ToInt64()));
         }
 
         public static int GET_Y_LPARAM(IntPtr lParam)
         {
-            return HIWORD(lParam.ToInt32());
+            return HIWORD(unchecked((int)lParam.ToInt64()));
         }
         public static int HIWORD(int i)
         {
@@ -272,11 +273,11 @@ namespace melleVan {
 
                 if (oneArcCount > 2)
                 {
-                    // Beyond two groups each extra group adds 140 to the current width; 12
+                    // Beyond two groups each extra group adds 140 to the base width; 12
                     // sessions add 140 once, while up to 10 sessions set the base width of 430.
                     int widen = oneArcCount - 2;
                     double addWidth = widen * 140;
-                    this.Width += addWidth;
+                    this.Width = 430 + addWidth;
                 }
                 else
                     this.Width = 430;
