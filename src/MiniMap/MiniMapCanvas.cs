@@ -22,7 +22,9 @@ namespace melleVan.MiniMap
         {
             // Every new group starts at the origin with a 100 by 100 size.
             BoxGroup g = new BoxGroup(){ Name = name, X = 0, Y = 0, W = 100, H = 100 };
+            this.m_groups.Add(g);
             BoxGroupControl bgc = new BoxGroupControl();
+            bgc.DataContext = g;
             this.Children.Add(bgc);
         }
 
