@@ -23,7 +23,7 @@ namespace melleVan.MiniMap
             if (key == null)
             {
                 key = Registry.CurrentUser;
-                key.CreateSubKey(regPath);
+                using (key.CreateSubKey(regPath)) { }
                 key = key.OpenSubKey(regPath, true);
             }
             return key;
@@ -38,7 +38,7 @@ namespace melleVan.MiniMap
         public static MiniMapItems get(string group)
         {
             MiniMapItems items = new MiniMapItems();
-            var key = getRegKey();
+            using (var key = getRegKey())
             if (key  != null)
             {
                 MiniMapItem item;
@@ -101,7 +101,7 @@ namespace melleVan.MiniMap
 
         public static void set(MiniMapItem item)
         {
-            var key = getRegKey();
+            using (var key = getRegKey())
             if (key != null)
             {
                 // All five fields are always written, even when the master values are empty.
@@ -116,7 +116,7 @@ namespace melleVan.MiniMap
 
         public static void remove(string name)
         {
-            var key = getRegKey();
+            using (var key = getRegKey())
             if (key != null)
             {
                 // The single-argument DeleteValue throws when no value has this name.
