@@ -39,6 +39,15 @@ namespace System.Windows.Forms
 
         public void Show(Point screenLocation)
         {
+            // The previous drop-down is detached from this control before it is released, so that
+            // releasing it does not also release the hosted control.
+            if (this.ToolStripDropDown != null)
+            {
+                this.ToolStripDropDown.Closed -= new ToolStripDropDownClosedEventHandler(ToolStripDropDown_Closed);
+                this.ToolStripDropDown.Items.Clear();
+                this.ToolStripDropDown.Dispose();
+            }
+
             // The control is wrapped in a host, and padding and margin on both the host and the
             // drop-down are zeroed so nothing is added around the control.
             ToolStripControlHost host2 = new ToolStripControlHost(this);
