@@ -150,8 +150,11 @@ namespace System.Windows.Forms
 
         void RibbonPopupWindow_Deactivate(object sender, EventArgs e)
         {
+            // The one-time keep-open flag is left for the focus-loss handler to clear.
+            if (m_DoNotClose) return;
             // Clears the panel's reference to this popup before closing.
             if (OwnerPanel != null) OwnerPanel.PanelMore = null;
+            resetBounds();
             Close();
             
         }
@@ -234,9 +237,10 @@ namespace System.Windows.Forms
         private void drawBG(Rectangle rc, PaintEventArgs e)
         {
             // White fill with a 2 pixel gray border around the given rectangle.
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromName("White")), rc);
-            Pen p = new Pen(Color.Gray, 2);
-            e.Graphics.DrawRectangle(p, rc);
+            using (SolidBrush b = new SolidBrush(Color.FromName("White")))
+                e.Graphics.FillRectangle(b, rc);
+            using (Pen p = new Pen(Color.Gray, 2))
+                e.Graphics.DrawRectangle(p, rc);
 
         }
         protected override void OnPaintBackground(PaintEventArgs e)
