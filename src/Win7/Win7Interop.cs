@@ -27,14 +27,13 @@ namespace melleVan.Win7
     }
 
     /// <summary>
-    /// Element count at offset 0 and a pointer to the array of wide-string pointers at offset 4.
+    /// Element count at offset 0 and a pointer to the array of wide-string pointers at the next
+    /// pointer-aligned offset.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct CALPWSTR
     {
-        [FieldOffset(0)]
         internal uint cElems;
-        [FieldOffset(4)]
         internal IntPtr pElems;
     }
 
