@@ -86,7 +86,7 @@ namespace melleVan.Wizzard
         /// </summary>
         void CreateSelfSigned()
         {
-            if (m_keyStr != string.Empty && m_certStr != string.Empty)
+            if (!string.IsNullOrEmpty(m_keyStr) && !string.IsNullOrEmpty(m_certStr))
             {
                 string msg = "TLS Interception extends the Application Control 2.0 feature to be able to inspect TLS web traffic.\n";
 
