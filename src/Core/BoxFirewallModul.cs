@@ -105,12 +105,15 @@ namespace melleVan.Core
             m_ilIPSToConfig.ImageSize = DefaultIconTileSize;
 
             Assembly assembly = Assembly.GetExecutingAssembly();
-            Bitmap bmp = new Bitmap(assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_fw_ipsToConf.png"));
-            // Cuts the strip into tiles of DefaultIconTileSize width; a strip with fewer than two
-            // tiles makes Images[1] below throw.
-            for (int x = 0; x < bmp.Width; x += DefaultIconTileSize.Width)
+            using (System.IO.Stream bmpStream = assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_fw_ipsToConf.png"))
+            using (Bitmap bmp = new Bitmap(bmpStream))
             {
-                m_ilIPSToConfig.Images.Add((Image)bmp.Clone(new Rectangle(x, 0, DefaultIconTileSize.Width, DefaultIconTileSize.Height), bmp.PixelFormat));
+                // Cuts the strip into tiles of DefaultIconTileSize width; a strip with fewer than two
+                // tiles makes Images[1] below throw.
+                for (int x = 0; x < bmp.Width; x += DefaultIconTileSize.Width)
+                {
+                    m_ilIPSToConfig.Images.Add((Image)bmp.Clone(new Rectangle(x, 0, DefaultIconTileSize.Width, DefaultIconTileSize.Height), bmp.PixelFormat));
+                }
             }
 
             // Button

@@ -167,12 +167,14 @@ namespace melleVan.Core
                         bmpSymbols.PixelFormat));
                }
 
+            bmpSymbols.Dispose();
                // Refresh
             bmpSymbols = new Bitmap(myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_RefreshBig.png"));
                m_ilSymbols.Images.Add(bmpSymbols.Clone(
                     new System.Drawing.Rectangle(0, 0, DefaultIconTileSize.Width, DefaultIconTileSize.Height),
                     bmpSymbols.PixelFormat));
 
+            bmpSymbols.Dispose();
             bmpSymbols = new Bitmap(myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_MCAdmin.png"));
             for (int x = 0; x < bmpSymbols.Width; x += DefaultIconTileSize.Width)
             {
@@ -182,6 +184,7 @@ namespace melleVan.Core
                     bmpSymbols.PixelFormat));
             }
 
+            bmpSymbols.Dispose();
             // Lock, Unlock
             bmpSymbols = new Bitmap(myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_lock_state.png"));
             for (int x = 0; x < bmpSymbols.Width; x += DefaultIconTileSize.Width)
@@ -195,6 +198,8 @@ namespace melleVan.Core
                     break;
                 }
             }
+
+            bmpSymbols.Dispose();
 
             m_panelTransact = new System.Windows.Forms.RibbonPanel("Transmit");
             m_btnCommit = new System.Windows.Forms.PhionaRibbonButton("Activate", m_ilSymbols.Images[MCA_ImgActivate]);

@@ -386,10 +386,13 @@ namespace System.Windows.Forms
 			m_iconsBig.ImageSize = phionaModule.DefaultIconTileSize;
 
 			Assembly assembly = Assembly.GetExecutingAssembly();
-			Bitmap bitmap = new Bitmap(assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_RefreshBig.png"));
-			for (int i = 0; i < bitmap.Width; i += phionaModule.DefaultIconTileSize.Width)
+			using (System.IO.Stream stream = assembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_RefreshBig.png"))
+			using (Bitmap bitmap = new Bitmap(stream))
 			{
-				m_iconsBig.Images.Add(bitmap.Clone(new Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bitmap.PixelFormat));
+				for (int i = 0; i < bitmap.Width; i += phionaModule.DefaultIconTileSize.Width)
+				{
+					m_iconsBig.Images.Add(bitmap.Clone(new Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), bitmap.PixelFormat));
+				}
 			}
 
 		}
