@@ -271,7 +271,7 @@ public partial class ApplicationMenu : Window
         // Open
         if (e.Key == Key.Return)
         {
-            // The flag was cleared at 196 and Return sets no flag, so the call runs the selected
+            // The flag was cleared above and Return sets no flag, so the call runs the selected
             // entry. The branch that reads the null event args is skipped.
             if (m_CurrentListBox == m_menuItems)
                 m_menuItems_SelectionChanged(this,null);
