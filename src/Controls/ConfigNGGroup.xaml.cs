@@ -293,7 +293,6 @@ namespace melleVan.Controls
 				{
 					RowDefinition rDef;
 					rDef = new RowDefinition();
-					rDef = new RowDefinition();
 					rDef.Height = new System.Windows.GridLength(rowHeight);
 					grid_mat.RowDefinitions.Add(rDef);
 				}

@@ -133,7 +133,6 @@ namespace melleVan.Controls
                 case InputFieldType.Selection:
                     {
                         ComboBox cbx = GetValueControl<ComboBox>();
-                        valid = (cbx.SelectedItem != null);
                         valid = (cbx.SelectedIndex != -1);
                     }
                     break;

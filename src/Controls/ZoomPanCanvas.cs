@@ -248,9 +248,6 @@ namespace melleVan.Controls {
 
         void zoomCompleted(object sender, EventArgs e) {
             updateScrollInfo();
-
-            AnimationClock ac = sender as AnimationClock;
-            ac = null;
         }
 
         public void doZoomIn(Point mouse) {
