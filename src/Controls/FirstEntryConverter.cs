@@ -82,7 +82,7 @@ namespace melleVan.Controls {
     public class LineIndentConverter : IValueConverter {
         public object Convert(object o, System.Type targetType,
             object parameter, System.Globalization.CultureInfo culture) {
-            return new Thickness(((int)o * 16) + 9, 0, 0, 0);
+            return new Thickness(((int)o * LevelToIndentConverter.c_IndentSize) + 9, 0, 0, 0);
         }
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             throw new System.NotImplementedException();
