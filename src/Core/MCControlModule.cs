@@ -55,15 +55,15 @@ namespace melleVan.Core
                 using (Stream bmpStream = currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_MCControl_Customs_Big.png"))
                 using (Bitmap bmp = new Bitmap(bmpStream))
                 {
-                m_ControlIconsBig = new ImageList();
-                m_ControlIconsBig.ColorDepth = ColorDepth.Depth32Bit;
-                m_ControlIconsBig.ImageSize = DefaultIconTileSize;
-                // The strip is cut left to right into square-size tiles; a width that is not a
-                // multiple of the tile width leaves a last tile that runs past the bitmap edge.
-                for (int i = 0; i < bmp.Width; i += DefaultIconTileSize.Width)
-                {
-                    m_ControlIconsBig.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  DefaultIconTileSize.Width, DefaultIconTileSize.Height), bmp.PixelFormat));
-                }
+                    m_ControlIconsBig = new ImageList();
+                    m_ControlIconsBig.ColorDepth = ColorDepth.Depth32Bit;
+                    m_ControlIconsBig.ImageSize = DefaultIconTileSize;
+                    // The strip is cut left to right into square-size tiles; a width that is not a
+                    // multiple of the tile width leaves a last tile that runs past the bitmap edge.
+                    for (int i = 0; i < bmp.Width; i += DefaultIconTileSize.Width)
+                    {
+                        m_ControlIconsBig.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  DefaultIconTileSize.Width, DefaultIconTileSize.Height), bmp.PixelFormat));
+                    }
                 }
 
 

@@ -103,12 +103,12 @@ namespace melleVan.Core
         using (System.IO.Stream iconStream = myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs." + m_sheetExIcons_Name))
         using (System.Drawing.Bitmap orgImage = new Bitmap(iconStream))
         {
-        // The strip is cut into tiles from left to right, so a 96-pixel-wide strip with 24-pixel
-        // tiles gives image indexes 0 to 3 for OnSetItemImage.
-        for (int i = 0; i < orgImage.Width; i += m_sheetExIcons_Size.Width)
-        {
-          m_sheetExIcons.Images.Add((Image)orgImage.Clone(new Rectangle(i, 0, m_sheetExIcons_Size.Width, m_sheetExIcons_Size.Height), orgImage.PixelFormat));
-        }
+          // The strip is cut into tiles from left to right, so a 96-pixel-wide strip with 24-pixel
+          // tiles gives image indexes 0 to 3 for OnSetItemImage.
+          for (int i = 0; i < orgImage.Width; i += m_sheetExIcons_Size.Width)
+          {
+            m_sheetExIcons.Images.Add((Image)orgImage.Clone(new Rectangle(i, 0, m_sheetExIcons_Size.Width, m_sheetExIcons_Size.Height), orgImage.PixelFormat));
+          }
         }
       }
       m_sheetExRibbonButtons = new SortedList<int, PhionaRibbonButton>();

@@ -126,10 +126,10 @@ namespace melleVan.Core
             using (System.IO.Stream bmpStream = currAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_connstate.png"))
             using (Bitmap bmp = new Bitmap(bmpStream))
             {
-            // The connect-state strip is cut into wider tiles, and UpdateConnectState reads images
-            // 0 to 3, so the strip needs at least four tiles.
-            for(int i = 0; i < bmp.Width; i+=WiderIconSize.Width)
-                m_ilConnectStateIcons.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  WiderIconSize.Width,WiderIconSize.Height), bmp.PixelFormat));
+                // The connect-state strip is cut into wider tiles, and UpdateConnectState reads images
+                // 0 to 3, so the strip needs at least four tiles.
+                for(int i = 0; i < bmp.Width; i+=WiderIconSize.Width)
+                    m_ilConnectStateIcons.Images.Add((Image)bmp.Clone(new Rectangle(i, 0,  WiderIconSize.Width,WiderIconSize.Height), bmp.PixelFormat));
             }
 
             // The button starts in the connected look; native code updates it through

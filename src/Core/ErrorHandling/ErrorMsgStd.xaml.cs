@@ -137,145 +137,145 @@ namespace melleVan.Core.ErrorHandling
 			Interlocked.Increment( ref m_instCounter );
 			try
 			{
-			// Invoke is synchronous, so res is set by the time the counter is lowered. Building
-			// the window and calling ShowDialog both run on the UI thread.
-			App.Instance.Dispatcher.Invoke( System.Windows.Threading.DispatcherPriority.Normal, new VoidDelegate( () =>
-			{
-				ErrorMsgStd msg = new ErrorMsgStd();
-				msg.Title = title.Length == 0 ? CI.Product : CI.Product + " - " + title;
-				msg.m_Header.Text = header;
-				if ( info == string.Empty ) msg.m_Info.Visibility = Visibility.Collapsed;
-				else msg.m_Info.Visibility = Visibility.Visible;
+				// Invoke is synchronous, so res is set by the time the counter is lowered. Building
+				// the window and calling ShowDialog both run on the UI thread.
+				App.Instance.Dispatcher.Invoke( System.Windows.Threading.DispatcherPriority.Normal, new VoidDelegate( () =>
+				{
+					ErrorMsgStd msg = new ErrorMsgStd();
+					msg.Title = title.Length == 0 ? CI.Product : CI.Product + " - " + title;
+					msg.m_Header.Text = header;
+					if ( info == string.Empty ) msg.m_Info.Visibility = Visibility.Collapsed;
+					else msg.m_Info.Visibility = Visibility.Visible;
 
-				MatchCollection matches = FindLinksRegex.Matches( info );
-				int count = matches.Count;
-				if ( count == 0 )
-				{
-					msg.m_Info.Text = info;
-				}
-				else
-				{
-					List<object> inlines = new List<object>();
-					for ( int i = 0; i < matches.Count; i++ )
+					MatchCollection matches = FindLinksRegex.Matches( info );
+					int count = matches.Count;
+					if ( count == 0 )
 					{
-						Match m = matches[ i ];
-
-						bool is_last = ( i == matches.Count - 1 );
-						bool is_first = ( i == 0 );
-
-						string beforeText = string.Empty;
-						string afterText = string.Empty;
-
-						string text = m.Groups[ "text" ].Value;
-						int textStart = m.Groups[ "text" ].Index;
-						int textEnd = m.Groups[ "text" ].Index + text.Length;
-
-						string link = m.Groups[ "link" ].Value;
-						// Index of the opening "[" of the link tag and the end of the whole tag,
-						// just after "[/a]". For "Go [a href='x']y[/a]" the tag spans 3 to 20.
-						int linkStart = m.Index;
-						int linkEnd = m.Index + m.Length;
-
-						// Only text before the first link is taken here. Text between two links
-						// becomes the afterText of the earlier link.
-						if ( is_first )
-						{
-							beforeText = info.Substring( 0, linkStart );
-						}
-						if ( is_last )
-						{
-							afterText = info.Substring( linkEnd );
-						}
-						else
-						{
-							int next_linkStart = matches[ i + 1 ].Index;
-							afterText = info.Substring( linkEnd, next_linkStart - linkEnd );
-						}
-
-						Hyperlink val_link = new Hyperlink();
-						// Throws UriFormatException on a relative or malformed link. The exception
-						// escapes through Dispatcher.Invoke and no dialog is shown.
-						val_link.NavigateUri = new Uri( link );
-						val_link.RequestNavigate += new RequestNavigateEventHandler( hyperlink_RequestNavigate );
-						val_link.Inlines.Add( text );
-						
-						if ( is_first )
-							inlines.Add( beforeText );
-						
-						inlines.Add( val_link );
-
-						if ( afterText.Length > 0 )
-							inlines.Add( afterText );
-						
+						msg.m_Info.Text = info;
 					}
-					msg.m_Info.Inlines.Clear();
-
-					foreach ( object item in inlines )
+					else
 					{
-						if ( item is string )
+						List<object> inlines = new List<object>();
+						for ( int i = 0; i < matches.Count; i++ )
 						{
-							msg.m_Info.Inlines.Add( item as string );
+							Match m = matches[ i ];
+
+							bool is_last = ( i == matches.Count - 1 );
+							bool is_first = ( i == 0 );
+
+							string beforeText = string.Empty;
+							string afterText = string.Empty;
+
+							string text = m.Groups[ "text" ].Value;
+							int textStart = m.Groups[ "text" ].Index;
+							int textEnd = m.Groups[ "text" ].Index + text.Length;
+
+							string link = m.Groups[ "link" ].Value;
+							// Index of the opening "[" of the link tag and the end of the whole tag,
+							// just after "[/a]". For "Go [a href='x']y[/a]" the tag spans 3 to 20.
+							int linkStart = m.Index;
+							int linkEnd = m.Index + m.Length;
+
+							// Only text before the first link is taken here. Text between two links
+							// becomes the afterText of the earlier link.
+							if ( is_first )
+							{
+								beforeText = info.Substring( 0, linkStart );
+							}
+							if ( is_last )
+							{
+								afterText = info.Substring( linkEnd );
+							}
+							else
+							{
+								int next_linkStart = matches[ i + 1 ].Index;
+								afterText = info.Substring( linkEnd, next_linkStart - linkEnd );
+							}
+
+							Hyperlink val_link = new Hyperlink();
+							// Throws UriFormatException on a relative or malformed link. The exception
+							// escapes through Dispatcher.Invoke and no dialog is shown.
+							val_link.NavigateUri = new Uri( link );
+							val_link.RequestNavigate += new RequestNavigateEventHandler( hyperlink_RequestNavigate );
+							val_link.Inlines.Add( text );
+						
+							if ( is_first )
+								inlines.Add( beforeText );
+						
+							inlines.Add( val_link );
+
+							if ( afterText.Length > 0 )
+								inlines.Add( afterText );
+						
 						}
-						else if ( item is Hyperlink )
+						msg.m_Info.Inlines.Clear();
+
+						foreach ( object item in inlines )
 						{
-							msg.m_Info.Inlines.Add( item as Hyperlink );
+							if ( item is string )
+							{
+								msg.m_Info.Inlines.Add( item as string );
+							}
+							else if ( item is Hyperlink )
+							{
+								msg.m_Info.Inlines.Add( item as Hyperlink );
+							}
 						}
 					}
-				}
 
-				msg.setupButtons( flags );
-				msg.setupImage( flags );
+					msg.setupButtons( flags );
+					msg.setupImage( flags );
 
-				// When there is no heading, the info text is shown in the heading block using the
-				// info font and colour. Any links in it become plain text.
-				if ( header.Length == 0 )
-				{
-					msg.m_Header.FontFamily = msg.m_Info.FontFamily;
-					msg.m_Header.FontSize = msg.m_Info.FontSize;
-					msg.m_Header.FontWeight = msg.m_Info.FontWeight;
-					msg.m_Header.Foreground = msg.m_Info.Foreground;
-					msg.m_Header.Text = info;
-					msg.m_Header.Visibility = Visibility.Visible;
-					msg.m_Info.Visibility = Visibility.Collapsed;
-				}
-				if ( details == null || details.Length == 0 )
-				{
-					// Hidden rather than Collapsed, so the expander keeps its space in the button
-					// row.
-					msg.m_DetailExpander.Visibility = Visibility.Hidden;
-					msg.m_DetailBorder.Visibility = Visibility.Collapsed;
-					msg.btnCopyDetails.Visibility = Visibility.Collapsed;
-				}
-				else
-				{
-					msg.m_Details.Text = details;
-					msg.m_DetailExpander.IsExpanded = showDetails != 0;
-					// Called by hand to sync the border and the header caption with IsExpanded.
-					// Setting IsExpanded to its current value (false) raises no event.
-					msg.m_DetailExpander_Expanded( null, null );
-					msg.btnCopyDetails.Visibility = Visibility.Visible;
-				}
+					// When there is no heading, the info text is shown in the heading block using the
+					// info font and colour. Any links in it become plain text.
+					if ( header.Length == 0 )
+					{
+						msg.m_Header.FontFamily = msg.m_Info.FontFamily;
+						msg.m_Header.FontSize = msg.m_Info.FontSize;
+						msg.m_Header.FontWeight = msg.m_Info.FontWeight;
+						msg.m_Header.Foreground = msg.m_Info.Foreground;
+						msg.m_Header.Text = info;
+						msg.m_Header.Visibility = Visibility.Visible;
+						msg.m_Info.Visibility = Visibility.Collapsed;
+					}
+					if ( details == null || details.Length == 0 )
+					{
+						// Hidden rather than Collapsed, so the expander keeps its space in the button
+						// row.
+						msg.m_DetailExpander.Visibility = Visibility.Hidden;
+						msg.m_DetailBorder.Visibility = Visibility.Collapsed;
+						msg.btnCopyDetails.Visibility = Visibility.Collapsed;
+					}
+					else
+					{
+						msg.m_Details.Text = details;
+						msg.m_DetailExpander.IsExpanded = showDetails != 0;
+						// Called by hand to sync the border and the header caption with IsExpanded.
+						// Setting IsExpanded to its current value (false) raises no event.
+						msg.m_DetailExpander_Expanded( null, null );
+						msg.btnCopyDetails.Visibility = Visibility.Visible;
+					}
 
-				msg.ShowActivated = true;
-				if ( App.Instance.GetTopWindow() != null )
-					msg.Owner = App.Instance.GetTopWindow();
+					msg.ShowActivated = true;
+					if ( App.Instance.GetTopWindow() != null )
+						msg.Owner = App.Instance.GetTopWindow();
 
-				// When the owner is missing or inactive, the tray icon flashes and the dialog gets
-				// its own taskbar button, so the user can still find it.
-				if ( msg.Owner == null || !msg.Owner.IsActive )
-				{
-					IntPtr ptrMainWindow = new System.Windows.Interop.WindowInteropHelper( App.Instance.MainFrameWnd ).Handle;
-					norraTec.FlashTrayIcon( ptrMainWindow );
-					msg.ShowInTaskbar = true;
-				}
+					// When the owner is missing or inactive, the tray icon flashes and the dialog gets
+					// its own taskbar button, so the user can still find it.
+					if ( msg.Owner == null || !msg.Owner.IsActive )
+					{
+						IntPtr ptrMainWindow = new System.Windows.Interop.WindowInteropHelper( App.Instance.MainFrameWnd ).Handle;
+						norraTec.FlashTrayIcon( ptrMainWindow );
+						msg.ShowInTaskbar = true;
+					}
 
-				// Closes any open popup menu before the modal loop starts.
-				norraTec.ClosePopupMenu();
+					// Closes any open popup menu before the modal loop starts.
+					norraTec.ClosePopupMenu();
 
-				msg.ShowDialog();
+					msg.ShowDialog();
 
-				res = msg.ButtonResult;
-			} ) );
+					res = msg.ButtonResult;
+				} ) );
 			}
 			finally
 			{
