@@ -197,10 +197,6 @@ namespace melleVan.Controls
 					default:
 						throw new NotSupportedException(string.Format("ConfigWSEntry of type {0} not supported as standalone within ConfigWSGroup", cwsE.Type));
 				}
-				if (debugStr != string.Empty)
-				{
-					App.MessageBox(string.Format("An error occured while reading workspace configuration! \n\n{0}", debugStr));
-				}
 			}
 			else
 			{
@@ -377,11 +373,10 @@ namespace melleVan.Controls
 				}
 				//add to UI
 				m_contentPanel.Children.Add(grid_mat);
-				if (debugStr != string.Empty)
-				{
-					App.MessageBox(string.Format("An error occured while reading workspace configuration! \n\n{0}", debugStr));
-				}
-				
+			}
+			if (debugStr != string.Empty)
+			{
+				App.MessageBox(string.Format("An error occured while reading workspace configuration! \n\n{0}", debugStr));
 			}
 		}
 
