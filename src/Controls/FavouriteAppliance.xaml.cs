@@ -629,14 +629,13 @@ namespace melleVan.Controls
 
         /// <summary>
         /// Hidden or collapsed controls never hit. The box starts at RenderPosition and takes the
-        /// actual size passed through the parent transform, so pt must be in the same screen
-        /// coordinates as RenderPosition.
+        /// actual size scaled by the parent transform, its translation left out, so pt must be in
+        /// the same screen coordinates as RenderPosition.
         /// </summary>
         public bool doesIntersect(Point pt)
         {
             if (this.Visibility != System.Windows.Visibility.Visible) return false;
-            Point posSize = m_parent.Transform.Transform(new Point(this.ActualWidth, this.ActualHeight));
-            posSize = posSize - (Vector)m_parent.Transform.Transform(new Point());
+            Vector posSize = m_parent.Transform.Value.Transform(new Vector(this.ActualWidth, this.ActualHeight));
 
             Rect bbox = new Rect(RenderPosition.X, RenderPosition.Y, posSize.X, posSize.Y);
             return bbox.Contains(pt);
