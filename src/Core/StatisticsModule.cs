@@ -96,19 +96,19 @@ namespace melleVan.Core
       // The strip is cut into square tiles from left to right, so a 160-pixel-wide strip with
       // 16-pixel tiles gives images 0 to 9; the indexes used below (1 to 12) need at least 13
       // tiles.
-      System.IO.Stream statStream = myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_Statistics.png");
-      System.Drawing.Bitmap orgImage = new Bitmap(statStream);
-      m_ilStatIcons = new ImageList();
-      m_ilStatIcons.ColorDepth = ColorDepth.Depth32Bit;
-      m_ilStatIcons.ImageSize = phionaModule.DefaultIconTileSize;
-      // If the width is not a whole multiple of the tile width, the last clone rectangle runs past
-      // the bitmap edge.
-      for (int i = 0; i < orgImage.Width; i += phionaModule.DefaultIconTileSize.Width)
+      using (System.IO.Stream statStream = myAssembly.GetManifestResourceStream("melleVan.Resources.icons_RibbonTabs.idb_Statistics.png"))
+      using (System.Drawing.Bitmap orgImage = new Bitmap(statStream))
       {
-        m_ilStatIcons.Images.Add((Image)orgImage.Clone(new Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), orgImage.PixelFormat));
+        m_ilStatIcons = new ImageList();
+        m_ilStatIcons.ColorDepth = ColorDepth.Depth32Bit;
+        m_ilStatIcons.ImageSize = phionaModule.DefaultIconTileSize;
+        // If the width is not a whole multiple of the tile width, the last clone rectangle runs past
+        // the bitmap edge.
+        for (int i = 0; i < orgImage.Width; i += phionaModule.DefaultIconTileSize.Width)
+        {
+          m_ilStatIcons.Images.Add((Image)orgImage.Clone(new Rectangle(i, 0, phionaModule.DefaultIconTileSize.Width, phionaModule.DefaultIconTileSize.Height), orgImage.PixelFormat));
+        }
       }
-      orgImage.Dispose();
-      statStream.Dispose();
 
       createRefreshFilterPanel();
       createAsyncConnectPanel();
