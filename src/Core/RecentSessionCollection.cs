@@ -119,7 +119,7 @@ namespace melleVan.Core
                 }
 
                 if (AppSettings.read<string>(RecentSessionCollection.sectionName,
-                                         (i < maxInRegistry) ? String.Format("MC{0}", i + 1) : String.Format("Box{0}", i + 1 - maxInRegistry), "") == "")
+                                         registryName(i), "") == "")
                 {
                     m_instance.Items[i] = null;
                 }
@@ -131,20 +131,23 @@ namespace melleVan.Core
             if (m_instance == null)
                 return;
 
-            string itIndx;
             for (int i = 0; i < (maxInRegistry + maxInRegistry); i++)
             {
                 if (this[i] != null)
-                {
-                    if (i < maxInRegistry)
-                        itIndx = String.Format("MC{0}", i + 1);
-                    else
-                        itIndx = String.Format("Box{0}", i + 1 - maxInRegistry);
-
-                    AppSettings.write<string>(RecentSessionCollection.sectionName, itIndx, this[i].RegistryString);
-                }
+                    AppSettings.write<string>(RecentSessionCollection.sectionName, registryName(i), this[i].RegistryString);
             }
         }
+
+        /// <summary>
+        /// Slots 0 to 11 are stored as MC1 to MC12, and the box slots after them as Box1 to Box12.
+        /// </summary>
+        private static string registryName(int i)
+        {
+            if (i < maxInRegistry)
+                return String.Format("MC{0}", i + 1);
+            return String.Format("Box{0}", i + 1 - maxInRegistry);
+        }
+
         private int findSessionInformation(SessionMode mode, string server)
         {
             int si, ei;
