@@ -128,20 +128,30 @@ namespace melleVan.Controls
             return Rect.Empty;
         }
 
-        public void SetHorizontalOffset(double offset)
+        /// <summary>
+        /// Keeps an offset within what the ScrollViewer says it can be: from 0 to the extent less
+        /// the viewport, and 0 when the viewport is not smaller than the extent.
+        /// </summary>
+        private static double clampOffset(double offset, double viewport, double extent)
         {
             // If the point is beyond the bounds of what the ScrollViewer says it should be, adjust to be within bounds
-            if (offset < 0 || m_viewport.Width >= m_extent.Width)
+            if (offset < 0 || viewport >= extent)
             {
                 offset = 0;
             }
             else
             {
-                if (offset + m_viewport.Width >= m_extent.Width)
+                if (offset + viewport >= extent)
                 {
-                    offset = m_extent.Width - m_viewport.Width;
+                    offset = extent - viewport;
                 }
             }
+            return offset;
+        }
+
+        public void SetHorizontalOffset(double offset)
+        {
+            offset = clampOffset(offset, m_viewport.Width, m_extent.Width);
 
             double ofs = m_offset.X - offset;
             m_parent.translate2(ofs, 0);
@@ -152,18 +162,7 @@ namespace melleVan.Controls
         }
         public void SetVerticalOffset(double offset)
         {
-            // If the point is beyond the bounds of what the ScrollViewer says it should be, adjust to be within bounds
-            if (offset < 0 || m_viewport.Height >= m_extent.Height)
-            {
-                offset = 0;
-            }
-            else
-            {
-                if (offset + m_viewport.Height >= m_extent.Height)
-                {
-                    offset = m_extent.Height - m_viewport.Height;
-                }
-            }
+            offset = clampOffset(offset, m_viewport.Height, m_extent.Height);
 
             double ofs = m_offset.Y - offset;
             m_parent.translate2(0, ofs);
