@@ -58,7 +58,9 @@ namespace ngadminX.Tests
                 Assert.Equal(0, first.Bounds.Width);
 
                 first.OwnerPanel.PhionaSmallButtonWidth = 90;
-                PhionaRibbonItem.equalizeForPanel(first.OwnerPanel);
+                RibbonPanel.PhionaButtonWidthMode = PhionaButtonWidthToTextMode.Panel;
+                try { PhionaRibbonItem.equalizeForPanel(first.OwnerPanel); }
+                finally { RibbonPanel.PhionaButtonWidthMode = PhionaButtonWidthToTextMode.Button; }
                 Assert.Equal(90, last.LastMeasuredSize.Width);
             }
         }

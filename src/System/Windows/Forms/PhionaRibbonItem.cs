@@ -537,8 +537,8 @@ namespace System.Windows.Forms
 
         public static void equalizeForPanel(RibbonPanel panel)
         {
-            // Asserts that buttons are sized in Button width mode.
-            melleVan.Assert.AreEqual(RibbonPanel.PhionaButtonWidthMode, PhionaButtonWidthToTextMode.Button);
+            // Asserts that buttons are sized in Panel width mode, which records the panel's width.
+            melleVan.Assert.AreEqual(RibbonPanel.PhionaButtonWidthMode, PhionaButtonWidthToTextMode.Panel);
             for (int i = 0; i < panel.Items.Count; i++)
             {
 
