@@ -23,18 +23,21 @@ namespace melleVan.Wizzard
         #region Overrides
 
         /// <summary>
-        /// Either value being non-empty is enough; both start as null, and null is not equal to
-        /// string.Empty, so this is true before any certificate is created.
+        /// With TLS Interception left off no certificate is needed; with it on, either value being
+        /// non-empty is enough, and both start as null.
         /// </summary>
         public override bool Verify()
         {             
             bool ret = false;
 
-            // if no self signed cert is displayed, prevent going on
-            if (m_keyStr != string.Empty)
+            if (chkSlice.IsChecked != true)
                 ret = true;
 
-            if (m_certStr != string.Empty)
+            // if no self signed cert is displayed, prevent going on
+            if (!string.IsNullOrEmpty(m_keyStr))
+                ret = true;
+
+            if (!string.IsNullOrEmpty(m_certStr))
                 ret = true;
 
             return ret;
