@@ -355,6 +355,10 @@ namespace melleVan.Controls {
 
             if (IsMouseCaptured) {
                 Point mouse = e.GetPosition(this);
+                // The drag start and offset were scaled, so the mouse is scaled with them and the sum is
+                // unscaled again before panning.
+                if (!m_panRelative)
+                    mouse = m_scale.Transform(mouse);
 
                 double xDragDelta = mouse.X - m_dragStart.X;
                 double yDragDelta = mouse.Y - m_dragStart.Y;
@@ -364,7 +368,8 @@ namespace melleVan.Controls {
                 if (m_panRelative)
                     pt = m_scale.Transform(pt);
 
-                doPan(new Point(m_dragStartOffset.X + pt.X, m_dragStartOffset.Y + pt.Y));
+                Point target = new Point(m_dragStartOffset.X + pt.X, m_dragStartOffset.Y + pt.Y);
+                doPan(m_panRelative ? target : m_scale.Inverse.Transform(target));
             }
         }
 
